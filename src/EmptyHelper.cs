@@ -1,0 +1,6 @@
+/// <summary>
+/// Declares no members, so it holds no state and no behaviour.
+/// </summary>
+internal class EmptyHelper
+{
+}

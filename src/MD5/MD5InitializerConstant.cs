@@ -1,0 +1,11 @@
+namespace MD5 {
+    /// <summary>
+    /// Initial MD5 state words; uint since B and C exceed int.MaxValue.
+    /// </summary>
+    public enum MD5InitializerConstant : uint {
+        A = 0x67452301,
+        B = 0xefcdab89,
+        C = 0x98badcfe,
+        D = 0x10325476,
+    }
+}
