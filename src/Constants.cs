@@ -160,6 +160,10 @@ public static class Constants
     public const int FollowPrize        = 50;
     public const int LikePrize          = 25;
     public const int MessageSentPrize   = 5;
+    /// <summary>
+    /// Nuts given once a calendar day (GameManager.GiveBonus).
+    /// </summary>
+    public const int DailyBonus         = 10;
     public static bool HasFreeNuts      { get { return false; } }
 
     public static bool IsLowPerformance

@@ -7,5 +7,6 @@ public enum ProductType
     Paymium, //Paymium
 	Premium, // Buy game Once
 	Free, // Free from App Store
-    WebDemo //Free WebDemo
+    WebDemo, //Free WebDemo
+    DroidInvestigator
 }

@@ -114,6 +114,7 @@ public class TitleScript : MonoBehaviour {
 
 	void StoreClick() {
 		GameManager.FX_ButtonForward.Play();
+		GameManager.PanelManager.BringIn("Store", UIPanelManager.MENU_DIRECTION.Forwards);
 	}
 
 	void PlayClick() {

@@ -1,0 +1,10 @@
+/// <summary>
+/// The four axis directions.
+/// </summary>
+public enum DirectionType
+{
+    Up,
+    Down,
+    Left,
+    Right
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Skills of the store; their names are save keys.
+/// </summary>
+public enum SkillType
+{
+    MagnetArea
+}
