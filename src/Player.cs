@@ -590,10 +590,11 @@ public class Player : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
             if (!contact.Done)
             {
                 contact.Done = true;
-                this.Touch(contact);
-                if (this._isDying)
+                if (this.Touch(contact))
                 {
-                    return false;
+                    // Thrown off it: no ground to jump from or to land on this step.
+                    contact.Stood = true;
+                    continue;
                 }
             }
 
@@ -617,9 +618,9 @@ public class Player : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
     }
 
     /// <summary>
-    /// Effects of a touch from any side.
+    /// Effects of a touch from any side; tells whether the platform threw the robot off.
     /// </summary>
-    private void Touch(Contact contact)
+    private bool Touch(Contact contact)
     {
         Vector3 side = contact.Side;
         switch (contact.Kind)
@@ -633,6 +634,7 @@ public class Player : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
                 {
                     this.MarkActive(contact);
                     this.Throw(normal, Constants.Jump * PadJumpFactor);
+                    return true;
                 }
                 break;
             case PlatformType.Bump:
@@ -640,7 +642,7 @@ public class Player : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
                 this.Turn();
                 this.Jump(Constants.Jump * BumpFactor);
                 this._boost = 0;
-                break;
+                return true;
             case PlatformType.GravitySwitch:
                 this.MarkActive(contact);
                 this.SetGravity(this._gravity * -1f);
@@ -664,6 +666,7 @@ public class Player : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
                 }
                 break;
         }
+        return false;
     }
 
     /// <summary>
