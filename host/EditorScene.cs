@@ -53,6 +53,12 @@ namespace Host
             {
                 var type = (ReusableObjectType)Convert.ToInt32(hash["ReusableObjectType"]);
                 ((IHashtableSerializer)creator.Create(type)).Serialization = hash;
+                if (type == ReusableObjectType.BossX2)
+                {
+                    // BossX2 finds its triggers and targets by name here; saved stages leave them out.
+                    Array.ForEach(new[] { ReusableObjectType.BossX2WalkTrigger, ReusableObjectType.BossX2ShootTrigger, ReusableObjectType.BossX2ShootTarget,
+                        ReusableObjectType.BossX2SawTrigger, ReusableObjectType.BossX2SawTarget }, part => creator.Create(part));
+                }
             }
         }
     }
