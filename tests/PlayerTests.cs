@@ -80,6 +80,7 @@ namespace Tests
             return condition();
         }
 
+        /// <summary>The dying states are Die and those after it.</summary>
         private static bool IsDying(Player robot)
         {
             return robot.State >= Player.ActionState.Die;
