@@ -12,12 +12,7 @@ public class StageSelect : MonoBehaviour
 
     private void OnEnable()
     {
-        // The panel may be enabled once when the menu scene is built, before the game manager has
-        // made its managers.
-        if (GameManager.LevelManager != null)
-        {
-            this.Refresh();
-        }
+        this.Refresh();
     }
 
     private void Update()

@@ -2,7 +2,6 @@
 // SpriteBase, AutoSpriteBase, PackedSprite, AutoSprite, UVAnimation and SpriteManager. Nothing is drawn;
 // what the scripts rely on is kept: size, colour, draw layer, hidden flag, manager registration and named
 // animations that run for their length (one-shots then call the complete delegate).
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -184,23 +183,12 @@ public class AutoSprite : AutoSpriteBase
 }
 
 /// <summary>
-/// Draws many sprites in one batch in the toolkit; here it records the sprites added to it.
+/// Draws many sprites in one batch in the toolkit; here adding a sprite only marks it as managed by it.
 /// </summary>
 public class SpriteManager : MonoBehaviour
 {
-    private readonly List<SpriteRoot> _sprites = new List<SpriteRoot>();
-
-    public IList<SpriteRoot> Sprites
-    {
-        get { return this._sprites.AsReadOnly(); }
-    }
-
     public void AddSprite(SpriteRoot sprite)
     {
-        if (!this._sprites.Contains(sprite))
-        {
-            this._sprites.Add(sprite);
-        }
         sprite.manager = this;
         sprite.Managed = true;
     }

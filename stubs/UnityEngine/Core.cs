@@ -10,14 +10,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    /// <summary>Marks a private field as one the editor would keep (Instantiate copies every field anyway).</summary>
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
-    /// <summary>Hides a public field from the editor; nothing more here.</summary>
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute { }
-
     public class Object
     {
         private static int _nextId;
@@ -30,8 +22,6 @@ namespace UnityEngine
             get { return _name; }
             set { _name = value; }
         }
-
-        public int GetInstanceID() { return _id; }
 
         private static bool IsNull(Object o) { return ReferenceEquals(o, null) || o._destroyed; }
 
@@ -50,7 +40,6 @@ namespace UnityEngine
 
         /// <summary>Destroys a GameObject (with its children) or a component at the end of the frame.</summary>
         public static void Destroy(Object obj) { EngineHost.QueueDestroy(obj); }
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
 
         /// <summary>Clones a GameObject tree (or the tree of a component, returning the clone's component).</summary>
         public static Object Instantiate(Object original) { return EngineHost.Instantiate(original, null, null); }
@@ -79,9 +68,6 @@ namespace UnityEngine
             }
             return found.ToArray();
         }
-
-        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
     }
 
     public class Component : Object
@@ -92,9 +78,6 @@ namespace UnityEngine
         public Transform transform { get { return _go._transform; } }
         public Rigidbody rigidbody { get { return _go.rigidbody; } }
         public Collider collider { get { return _go.collider; } }
-        public Camera camera { get { return _go.camera; } }
-        public AudioSource audio { get { return _go.audio; } }
-        public GUIText guiText { get { return _go.guiText; } }
 
         public override string name
         {
@@ -108,15 +91,9 @@ namespace UnityEngine
             set { _go.tag = value; }
         }
 
-        public bool CompareTag(string tag) { return _go.tag == tag; }
         public T GetComponent<T>() { return _go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return _go.GetComponent(type); }
         public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return _go.GetComponents(type); }
-        public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(false); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _go.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName) { _go.SendMessage(methodName, null); }
         public void SendMessage(string methodName, object value) { _go.SendMessage(methodName, value); }
     }
 
@@ -146,8 +123,6 @@ namespace UnityEngine
 
         /// <summary>Runs the routine up to its first yield now, then after Update each frame it waits for.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -177,13 +152,7 @@ namespace UnityEngine
         internal bool _activeSelf = true, _dontDestroy, _prefabRoot;
         private string _tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool register)
         {
@@ -197,9 +166,6 @@ namespace UnityEngine
         public Transform transform { get { return _transform; } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public GUIText guiText { get { return GetComponent<GUIText>(); } }
         public int layer { get; set; }
 
         public string tag
@@ -208,7 +174,6 @@ namespace UnityEngine
             set { _tag = value ?? "Untagged"; }
         }
 
-        public bool CompareTag(string tag) { return _tag == tag; }
         public bool activeSelf { get { return _activeSelf; } }
 
         /// <summary>Active itself and under active parents, in the scene (prefabs and destroyed objects are not).</summary>
@@ -223,13 +188,6 @@ namespace UnityEngine
                 }
                 return true;
             }
-        }
-
-        /// <summary>Unity 3's name for activeInHierarchy / SetActive.</summary>
-        public bool active
-        {
-            get { return activeInHierarchy; }
-            set { SetActive(value); }
         }
 
         internal bool InPrefab
@@ -275,12 +233,6 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() { return _components.OfType<T>().ToArray(); }
         public Component[] GetComponents(Type type) { return _components.Where(type.IsInstanceOfType).ToArray(); }
-
-        public T GetComponentInChildren<T>()
-        {
-            var all = GetComponentsInChildren<T>(false);
-            return all.Length > 0 ? all[0] : default(T);
-        }
 
         /// <summary>This object's and its descendants' components, depth first; inactive objects only when asked.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -333,9 +285,6 @@ namespace UnityEngine
         {
             return EngineHost.LiveObjects.Where(go => go._tag == tag && go.activeInHierarchy).ToArray();
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
     }
 
     /// <summary>
@@ -419,10 +368,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-
         private bool ZOnly { get { return _localEuler.x == 0f && _localEuler.y == 0f; } }
 
         private bool ChainZOnly
@@ -459,9 +404,6 @@ namespace UnityEngine
             var v = Rotate(p - _localPosition, true);
             return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
         }
-
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public Transform parent
         {
@@ -517,13 +459,6 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public bool IsChildOf(Transform ancestor)
-        {
-            for (var t = this; t != null; t = t._parent)
-                if (ReferenceEquals(t, ancestor)) return true;
-            return false;
-        }
-
         public void Rotate(Vector3 eulerAngles)
         {
             if (ZOnly && eulerAngles.x == 0f && eulerAngles.y == 0f)
@@ -531,11 +466,6 @@ namespace UnityEngine
             else
                 localRotation = localRotation * Quaternion.Euler(eulerAngles);
         }
-
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-        /// <summary>Moves along the object's own axes.</summary>
-        public void Translate(Vector3 translation) { position += TransformDirection(translation); }
 
         public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
     }

@@ -3,7 +3,7 @@
 // (Application.LoadLevel), runs the life cycle (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate,
 // OnGUI, OnDisable, OnDestroy, found by name through reflection whatever their visibility), coroutines,
 // Destroy at the end of the frame and Instantiate (a deep clone of a GameObject tree). The start program
-// and the tests drive it with Frame() and Run(seconds).
+// and the tests drive it with Frame().
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,9 +39,6 @@ namespace UnityEngine
         /// <summary>Live scene objects (roots and children) in creation order.</summary>
         public static IList<GameObject> Objects { get { return _objects.Where(go => !go._destroyed).ToList().AsReadOnly(); } }
 
-        /// <summary>Exceptions thrown by scripts (logged and swallowed, as Unity does), since the last Reset.</summary>
-        public static readonly List<Exception> Exceptions = new List<Exception>();
-
         internal static List<GameObject> LiveObjects { get { return _objects; } }
 
         #endregion
@@ -61,7 +58,6 @@ namespace UnityEngine
             _building = false;
             QuitRequested = false;
             FrameCount = 0;
-            Exceptions.Clear();
             Time.Reset();
             Input.Reset();
             Physics.Reset();
@@ -139,12 +135,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Frames until the given unscaled seconds have passed.</summary>
-        public static void Run(float seconds)
-        {
-            for (double t = 0; t < seconds - 1e-6; t += FrameDelta) Frame();
-        }
-
         #endregion
 
         #region Scripts: method look-up and calls
@@ -197,7 +187,7 @@ namespace UnityEngine
             return info;
         }
 
-        /// <summary>Calls a hook; an exception is logged and kept in Exceptions, and the frame goes on.</summary>
+        /// <summary>Calls a hook; an exception is logged and swallowed (as Unity does), and the frame goes on.</summary>
         internal static object Call(MonoBehaviour b, Hook hook, object arg = null)
         {
             if (hook == null) return null;
@@ -212,7 +202,6 @@ namespace UnityEngine
             }
             catch (Exception ex)
             {
-                Exceptions.Add(ex);
                 Console.Out.WriteLine("Exception in " + m.DeclaringType.Name + "." + m.Name + " (" + b._go?.name + "): " + ex);
                 return null;
             }
@@ -434,7 +423,6 @@ namespace UnityEngine
             catch (Exception ex)
             {
                 co._done = true;
-                Exceptions.Add(ex);
                 Console.Out.WriteLine("Exception in coroutine of " + co._owner.GetType().Name + ": " + ex);
                 return;
             }
@@ -597,9 +585,7 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _deltaTime; } }
         public static float time { get { return (float)Now; } }
-        public static float fixedTime { get { return (float)_fixedTime; } }
         public static float realtimeSinceStartup { get { return (float)_realtime; } }
-        public static int frameCount { get { return EngineHost.FrameCount; } }
 
         internal static double Now { get { return _inFixed ? _fixedTime : _time; } }
 

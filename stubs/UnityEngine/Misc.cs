@@ -25,15 +25,7 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, Unknown,
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13,
+        English, Portuguese,
     }
 
     /// <summary>
@@ -60,14 +52,10 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return _held.Contains("key" + key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains("key" + key); }
-        public static bool GetKeyUp(KeyCode key) { return _up.Contains("key" + key); }
-        public static bool GetButton(string buttonName) { return _held.Contains("button" + buttonName); }
         public static bool GetButtonDown(string buttonName) { return _down.Contains("button" + buttonName); }
         public static bool GetButtonUp(string buttonName) { return _up.Contains("button" + buttonName); }
-        public static bool GetMouseButton(int button) { return _held.Contains("mouse" + button); }
         public static bool GetMouseButtonDown(int button) { return _down.Contains("mouse" + button); }
         public static bool GetMouseButtonUp(int button) { return _up.Contains("mouse" + button); }
-        public static bool anyKeyDown { get { return _down.Count > 0; } }
 
         private static void Queue(string id) { _presses.Add(new Press { Id = id }); }
 
@@ -110,9 +98,6 @@ namespace UnityEngine
     public sealed class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
@@ -130,11 +115,6 @@ namespace UnityEngine
             }
         }
 
-        public static Camera[] allCameras
-        {
-            get { return EngineHost.LiveObjects.Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Camera>()).Where(c => c != null && c.enabled).ToArray(); }
-        }
-
         /// <summary>Pixels (0,0 bottom left) to world; z is the distance in front of the camera.</summary>
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
@@ -144,28 +124,18 @@ namespace UnityEngine
                 c.y + (p.y / Screen.height * 2f - 1f) * orthographicSize,
                 c.z + p.z);
         }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            var c = transform.position;
-            return new Vector3(
-                ((p.x - c.x) / (orthographicSize * aspect) + 1f) / 2f * Screen.width,
-                ((p.y - c.y) / orthographicSize + 1f) / 2f * Screen.height,
-                p.z - c.z);
-        }
     }
 
     /// <summary>A sound without samples: a name, a length in samples and a frequency.</summary>
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
-        public int channels { get; private set; }
         public int frequency { get; private set; }
         public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 
@@ -180,15 +150,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool isPlaying { get { return _isPlaying; } }
-
-        /// <summary>The play position in seconds.</summary>
-        public float time
-        {
-            get { return (float)_position; }
-            set { _position = value; }
-        }
 
         public int timeSamples
         {
@@ -238,14 +200,12 @@ namespace UnityEngine
             foreach (var s in _playing) s.Stop();
             _playing.Clear();
             AudioListener.volume = 1f;
-            AudioListener.pause = false;
         }
     }
 
     public sealed class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     /// <summary>
@@ -307,14 +267,9 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { _values = new Dictionary<string, object>(); }
 
         public static void Save()
         {
@@ -353,7 +308,6 @@ namespace UnityEngine
         }
 
         public string text { get { return _text ??= File.ReadAllText(_path); } }
-        public byte[] bytes { get { return File.ReadAllBytes(_path); } }
         public override string ToString() { return text; }
     }
 
@@ -372,18 +326,6 @@ namespace UnityEngine
                 .OrderBy(Path.GetFileName, StringComparer.Ordinal)
                 .Select(f => (T)(Object)new TextAsset(f)).ToArray();
         }
-
-        /// <summary>The file whose path under Resources, without extension, is the given path.</summary>
-        public static T Load<T>(string path) where T : Object
-        {
-            var dir = Path.GetDirectoryName(Path.Combine(Root, path));
-            if (!typeof(T).IsAssignableFrom(typeof(TextAsset)) || !Directory.Exists(dir)) return null;
-            var file = Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path) && !f.EndsWith(".meta", StringComparison.Ordinal))
-                .OrderBy(f => f, StringComparer.Ordinal).FirstOrDefault();
-            return file == null ? null : (T)(Object)new TextAsset(file);
-        }
-
-        public static Object Load(string path) { return Load<Object>(path); }
     }
 
     public static class Application
@@ -394,8 +336,6 @@ namespace UnityEngine
         public static string dataPath { get; set; } = AppContext.BaseDirectory.TrimEnd('/', '\\');
 
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static bool isEditor { get { return false; } }
 
         /// <summary>The stand-in cannot vouch for the build, so it is not genuine.</summary>
         public static bool genuine { get { return false; } }
@@ -461,7 +401,6 @@ namespace UnityEngine
     /// <summary>Editor drawing aids: draw nothing here.</summary>
     public static class Gizmos
     {
-        public static void DrawIcon(Vector3 center, string name) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
     }
 }

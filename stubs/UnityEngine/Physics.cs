@@ -1,5 +1,5 @@
 // Stand-in for Unity 4's physics (UnityEngine.Physics, Rigidbody, Collider, BoxCollider, SphereCollider,
-// Collision, ContactPoint, Bounds, ForceMode): a small, real simulation for a 2D platformer. Each fixed
+// Collision, Bounds, ForceMode): a small, real simulation for a 2D platformer. Each fixed
 // step adds gravity and forces to the non-kinematic Rigidbodies; a solid body is first pushed out of the
 // solid colliders it sinks into along the shallowest axis, then moved along y and along x in turn, each
 // move stopping at the surface it runs into (the velocity into a surface is dropped, so flush platforms
@@ -17,7 +17,6 @@ namespace UnityEngine
     {
         Force = 0,
         Impulse = 1,
-        VelocityChange = 2,
         Acceleration = 5,
     }
 
@@ -174,8 +173,8 @@ namespace UnityEngine
             else
             {
                 Func<EngineHost.ScriptInfo, EngineHost.Hook> pick = !touching ? i => i.OnCollisionExit : known ? i => i.OnCollisionStay : i => i.OnCollisionEnter;
-                EngineHost.Message(a.gameObject, pick, new Collision(a, b));
-                EngineHost.Message(b.gameObject, pick, new Collision(b, a));
+                EngineHost.Message(a.gameObject, pick, new Collision(b));
+                EngineHost.Message(b.gameObject, pick, new Collision(a));
             }
         }
     }
@@ -196,8 +195,6 @@ namespace UnityEngine
             get { return transform.position; }
             set { transform.position = value; }
         }
-
-        public void MovePosition(Vector3 position) { transform.position = position; }
 
         /// <summary>Applied at the next fixed step: Force as f*dt/mass, Impulse as f/mass.</summary>
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -229,21 +226,6 @@ namespace UnityEngine
         {
             this.center = center;
             extents = size * 0.5f;
-        }
-
-        public Vector3 size { get { return extents * 2f; } }
-        public Vector3 min { get { return center - extents; } }
-        public Vector3 max { get { return center + extents; } }
-
-        public bool Contains(Vector3 p)
-        {
-            return Math.Abs(p.x - center.x) <= extents.x && Math.Abs(p.y - center.y) <= extents.y && Math.Abs(p.z - center.z) <= extents.z;
-        }
-
-        public bool Intersects(Bounds b)
-        {
-            return Math.Abs(b.center.x - center.x) <= extents.x + b.extents.x && Math.Abs(b.center.y - center.y) <= extents.y + b.extents.y
-                && Math.Abs(b.center.z - center.z) <= extents.z + b.extents.z;
         }
     }
 
@@ -323,38 +305,15 @@ namespace UnityEngine
         }
     }
 
-    public struct ContactPoint
-    {
-        public Vector3 point { get; internal set; }
-        /// <summary>Points away from the other collider, toward this one (up when landing on a floor).</summary>
-        public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
-    }
-
     /// <summary>What OnCollisionEnter/Stay/Exit receive: the other object, seen from the receiver.</summary>
     public sealed class Collision
     {
-        internal Collision(Collider self, Collider other)
+        internal Collision(Collider other)
         {
             collider = other;
-            rigidbody = other._body;
-            var mine = self._body != null ? self._body.velocity : Vector3.zero;
-            var theirs = other._body != null ? other._body.velocity : Vector3.zero;
-            relativeVelocity = mine - theirs;
-            var d = self._center - other._center;
-            float px = self._half.x + other._half.x - Math.Abs(d.x), py = self._half.y + other._half.y - Math.Abs(d.y);
-            var normal = px < py ? new Vector3(d.x >= 0f ? 1f : -1f, 0f, 0f) : new Vector3(0f, d.y >= 0f ? 1f : -1f, 0f);
-            var lo = new Vector3(Math.Max(self._center.x - self._half.x, other._center.x - other._half.x), Math.Max(self._center.y - self._half.y, other._center.y - other._half.y), self._center.z);
-            var hi = new Vector3(Math.Min(self._center.x + self._half.x, other._center.x + other._half.x), Math.Min(self._center.y + self._half.y, other._center.y + other._half.y), self._center.z);
-            contacts = new[] { new ContactPoint { point = (lo + hi) * 0.5f, normal = normal, thisCollider = self, otherCollider = other } };
         }
 
         public Collider collider { get; private set; }
-        public Rigidbody rigidbody { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Vector3 relativeVelocity { get; private set; }
-        public ContactPoint[] contacts { get; private set; }
     }
 }
