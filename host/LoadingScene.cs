@@ -24,7 +24,10 @@ namespace Host
             }
             cutScenes._cutScenesPrefabs = prefabs;
 
-            Make.Label("LoadingLabel", null, "Loading...").transform.localPosition = Make.At(0f, -4f);
+            // Hidden until CutScenes.ChangeScene shows it with the image.
+            var label = Make.Label("LoadingLabel", null, "Loading...");
+            label.transform.localPosition = Make.At(0f, -4f);
+            label.Hide(true);
             var image = Make.Add<PackedSprite>("LoadingImage", null);
             // The image plays "1".."3", chosen by the stage, while the next scene loads.
             image.animations = new[] { new UVAnimation("1", 1f, true), new UVAnimation("2", 1f, true), new UVAnimation("3", 1f, true) };

@@ -14,6 +14,10 @@ namespace Host
     {
         private const int Frequency = 44100;
 
+        /// <summary>The layer of the popup's objects: only the popup camera takes input from it.</summary>
+        private const int PopupLayer = 8;
+        private const int PopupMask = 1 << PopupLayer;
+
         /// <summary>The "gameplay" scene: the popup, then the GameManager and what it finds.</summary>
         public static void BuildGameplay()
         {
@@ -33,15 +37,20 @@ namespace Host
             var popupCamera = GameObject.Find("PopupCamera");
             if (popupCamera != null)
             {
-                ui.AddCamera(popupCamera.GetComponent<Camera>(), -1, 100f, 0);
+                ui.AddCamera(popupCamera.GetComponent<Camera>(), PopupMask, 100f, 0);
             }
 
+            // After the popup's, the UI camera of every other layer: the one a popup takes away while up.
             if (gameplay)
             {
                 AddStage();
                 AddMusic();
-                ui.AddCamera(AddHud(), -1, 100f, ui.uiCameras.Length);
+                ui.AddCamera(AddHud(), ~PopupMask, 100f, ui.uiCameras.Length);
                 AddLevelClear();
+            }
+            else
+            {
+                ui.AddCamera(Make.Add<Camera>("UICamera", null), ~PopupMask, 100f, ui.uiCameras.Length);
             }
 
             Make.Add<GameManager>("GameManager", null);
@@ -49,7 +58,8 @@ namespace Host
 
         /// <summary>
         /// The popup: PopupScript beside its title, content, three buttons with their labels, camera and
-        /// black background. Its camera is the first UI camera (the one the popup keeps while up).
+        /// black background, on a layer of their own. Its camera is the first UI camera (the one the popup
+        /// keeps while up) and takes input from that layer alone.
         /// </summary>
         public static void AddPopup()
         {
@@ -67,11 +77,21 @@ namespace Host
             var camera = Make.Add<Camera>("PopupCamera", root);
             camera.orthographicSize = 8f;
             Make.Add<PackedSprite>("BlackBackground", root).SetSize(40f, 30f);
+            SetLayer(root, PopupLayer);
 
             var ui = GameObject.Find("UIManager");
             if (ui != null)
             {
-                ui.GetComponent<UIManager>().AddCamera(camera, -1, 100f, 0);
+                ui.GetComponent<UIManager>().AddCamera(camera, PopupMask, 100f, 0);
+            }
+        }
+
+        private static void SetLayer(Transform t, int layer)
+        {
+            t.gameObject.layer = layer;
+            for (var i = 0; i < t.childCount; i++)
+            {
+                SetLayer(t.GetChild(i), layer);
             }
         }
 

@@ -241,5 +241,6 @@ public class WorldSelectScript : MonoBehaviour
     public void BackClick()
     {
         GameManager.FX_ButtonBackward.Play();
+        GameManager.PanelManager.BringIn("Title", UIPanelManager.MENU_DIRECTION.RIGHT);
     }
 }

@@ -337,5 +337,15 @@ namespace Tests
             Assert.Contains("CenterButton=Ok", this.Popup());
             Assert.Equal(2 * Constants.DailyBonus, Quantity(ItemType.Nut));
         }
+
+        [Fact]
+        public void TheBonusPopupBlocksTheControlsBehindItUntilClosed()
+        {
+            this.Do("wait 1");
+            Assert.False(this.Clicked("Title/CreditsButton"));
+            Assert.True(this.Clicked("Popup/CenterButton"));
+            this.Do("wait 1");
+            Assert.True(this.Clicked("Title/CreditsButton"));
+        }
     }
 }

@@ -241,6 +241,17 @@ namespace Tests
             this.NoErrors();
         }
 
+        [Theory]
+        [InlineData(20, Player.ActionState.DieByCircularSaw)]
+        [InlineData(22, Player.ActionState.DieBySmash)]
+        [InlineData(17, Player.ActionState.DieByTNT)]
+        public void WithNoTapTheStageHazardKillsIt(int stage, Player.ActionState death)
+        {
+            this.Play("Platform", 0, stage);
+            Assert.True(this.WaitFor(() => IsDying(Robot), 3f));
+            Assert.Equal(death, Robot.State);
+        }
+
         [Fact]
         public void WithASavedCheckPointItComesBackThereAfterTheSpikes()
         {

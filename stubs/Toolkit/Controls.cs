@@ -1,7 +1,8 @@
 // Stand-in for the controls of the Unity 4 sprite & UI toolkit: AutoSpriteControlBase, UIButton,
 // UIStateToggleBtn, UIRadioBtn, UIProgressBar and the text label SpriteText. There is no touch input:
 // the start program and the tests press a control with Click(), which does what a tap on it does
-// (toggle or select first, then call methodToInvoke on scriptWithMethodToInvoke).
+// (toggle or select first, then call methodToInvoke on scriptWithMethodToInvoke), when a UI camera of
+// the scene's UIManager takes input from the control's layer.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -18,11 +19,11 @@ public class AutoSpriteControlBase : AutoSpriteBase
 
     /// <summary>
     /// Presses the control. False (nothing happens) when its object is not active in the hierarchy, the
-    /// component is disabled or controlIsEnabled is false.
+    /// component is disabled, controlIsEnabled is false or no UI camera takes input from its layer.
     /// </summary>
     public bool Click()
     {
-        if (!this.gameObject.activeInHierarchy || !this.enabled || !this.controlIsEnabled)
+        if (!this.gameObject.activeInHierarchy || !this.enabled || !this.controlIsEnabled || !this.SeenByUICamera())
         {
             return false;
         }
@@ -41,6 +42,24 @@ public class AutoSpriteControlBase : AutoSpriteBase
                 BindingFlags.DoNotWrapExceptions, null, arguments, null);
         }
         return true;
+    }
+
+    /// <summary>True when the scene has no UIManager, or one of its UI cameras has the control's layer in its mask.</summary>
+    private bool SeenByUICamera()
+    {
+        UnityEngine.Object[] managers = UnityEngine.Object.FindObjectsOfType(typeof(UIManager));
+        if (managers.Length == 0)
+        {
+            return true;
+        }
+        foreach (EZCameraSettings settings in ((UIManager)managers[0]).uiCameras)
+        {
+            if ((settings.mask & (1 << this.gameObject.layer)) != 0)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     /// <summary>What the control itself does when pressed, before the method is invoked.</summary>

@@ -67,7 +67,7 @@ namespace UnityEngine
             Application.loadedLevelName = string.Empty;
         }
 
-        /// <summary>What Application.LoadLevel does at the end of a frame, done now.</summary>
+        /// <summary>What Application.LoadLevel does at the start of the next frame, done now.</summary>
         public static void LoadScene(string name)
         {
             Action build;
@@ -103,6 +103,13 @@ namespace UnityEngine
         /// <summary>One frame of FrameDelta unscaled seconds.</summary>
         public static void Frame()
         {
+            // A level asked for in the frame before loads now, once that frame has been shown.
+            if (_pendingLoad != null)
+            {
+                var name = _pendingLoad;
+                _pendingLoad = null;
+                LoadScene(name);
+            }
             FrameCount++;
             Time.BeginFrame(FrameDelta);
             AudioSource.AdvanceAll(FrameDelta);
@@ -127,12 +134,6 @@ namespace UnityEngine
                 foreach (var o in queue) DestroyNow(o);
             }
             Compact();
-            if (_pendingLoad != null)
-            {
-                var name = _pendingLoad;
-                _pendingLoad = null;
-                LoadScene(name);
-            }
         }
 
         #endregion

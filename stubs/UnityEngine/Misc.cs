@@ -341,7 +341,7 @@ namespace UnityEngine
         public static bool genuine { get { return false; } }
         public static bool genuineCheckAvailable { get { return true; } }
 
-        /// <summary>At the end of the frame: destroys every object not kept by DontDestroyOnLoad, then builds the scene.</summary>
+        /// <summary>At the start of the next frame: destroys every object not kept by DontDestroyOnLoad, then builds the scene.</summary>
         public static void LoadLevel(string name) { EngineHost.RequestLoad(name); }
 
         public static void OpenURL(string url) { Console.Out.WriteLine("OpenURL " + url); }
