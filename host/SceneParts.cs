@@ -58,8 +58,8 @@ namespace Host
 
         /// <summary>
         /// The popup: PopupScript beside its title, content, three buttons with their labels, camera and
-        /// black background, on a layer of their own. Its camera is the first UI camera (the one the popup
-        /// keeps while up) and takes input from that layer alone.
+        /// black background, on a layer of their own. AddGameManager, which follows, makes its camera the
+        /// first UI camera (the one the popup keeps while up), taking input from that layer alone.
         /// </summary>
         public static void AddPopup()
         {
@@ -78,12 +78,6 @@ namespace Host
             camera.orthographicSize = 8f;
             Make.Add<PackedSprite>("BlackBackground", root).SetSize(40f, 30f);
             SetLayer(root, PopupLayer);
-
-            var ui = GameObject.Find("UIManager");
-            if (ui != null)
-            {
-                ui.GetComponent<UIManager>().AddCamera(camera, PopupMask, 100f, 0);
-            }
         }
 
         private static void SetLayer(Transform t, int layer)
