@@ -134,9 +134,9 @@ public class BossX2Saw : MonoBehaviour, IReusableObject<ReusableObjectType> {
 		// Example: a target 10 units to the right of the SawPoint gives _a = -5, _angle = 0 and a
 		// center 5 units to the right.
 		_a = -(target - SawPoint.position).magnitude / 2.0f;
-		// Vector3.Angle is unsigned, so a target below the SawPoint gives the same tilt as the
-		// matching target above it.
-		_angle = -Vector3.Angle(Vector3.right, target - SawPoint.position) * (Mathf.PI / 180.0f);
+		// Signed angle, so a target above the SawPoint tilts the ellipse up and one below tilts it
+		// down.
+		_angle = Mathf.Atan2(target.y - SawPoint.position.y, target.x - SawPoint.position.x);
 		_center = ( SawPoint.position + target) / 2.0f;
 		_myState = State.Attack;
 	}

@@ -126,7 +126,7 @@ public class CameraFollow : MonoBehaviour
         Vector3 mPosition;
         if ( this._isCenter )
         {
-            Vector3 trueDirection = dirPosition;
+            Vector3 trueDirection = dirPosition + new Vector3 ( 0, 0, -1 );
             mPosition = trueDirection;
         }
         else if ( this._dir.DirectionType == DirectionType.Left || this._dir.DirectionType == DirectionType.Right) {

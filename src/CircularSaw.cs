@@ -224,7 +224,7 @@ public class CircularSaw : MonoBehaviour, IHashtableSerializer, IReusableObject<
 
   void OnDestroy () {
     if ( _mini != null ) {
-      Destroy( _mini );
+      Destroy( _mini.gameObject );
     }
   }
 

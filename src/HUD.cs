@@ -114,9 +114,9 @@ public class HUD : MonoBehaviour
 
         if (_waitEscape <= 0.0f)
         {
-            // GetKey is true while the key is held, so the 0.2 s delay stops one press from
-            // toggling pause repeatedly.
-            if ((Input.GetKey(KeyCode.Escape) || Input.GetButtonDown("Pause")))
+            // GetKeyDown is true only in the frame the key goes down, so holding it toggles pause
+            // once; the 0.2 s delay ignores a second press right after.
+            if ((Input.GetKeyDown(KeyCode.Escape) || Input.GetButtonDown("Pause")))
             {
                 _waitEscape = 0.2f;
                 if (GameManager.IsPaused)

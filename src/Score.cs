@@ -126,7 +126,7 @@ public class Score
         CurrentGoldenNutB = false;
         CurrentGoldenNutC = false;
 
-        var p = GameObject.Find("HitText");
+        var p = GameObject.Find("HitsText");
         if(p != null)
             p.GetComponent<GUIText>().text = PlatformsUsed.ToString();
     }

@@ -26,10 +26,11 @@ public class SpikesPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Reus
 		if (IsActive)
 		{
 			if (_player == null) {
-				_player = GameObject.Find ("Player").transform;
+				GameObject player = GameObject.Find ("Player");
 				
-				if (_player == null)
+				if (player == null)
 					return;
+				_player = player.transform;
 			}
 			
 			float dist = Vector3.Distance (transform.position, _player.position);

@@ -71,12 +71,11 @@ public class TNTPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Reusabl
 	{
 		string tagHit = collision.gameObject.tag;
 		
-		// Any tag other than Player leaving clears the boss flag.
 		if(tagHit == "Player")
 		{
 			_playerInside = false;
 		}
-		else _bossX3Inside = false;
+		else if(tagHit == "BossX3") _bossX3Inside = false;
 	}
 
 	void AnimComplete(SpriteBase sprite) 

@@ -9,7 +9,7 @@ public class TitleScript : MonoBehaviour {
 
 	void Start() {
 		//Destroy the reset btn if any (it just have to be enabled to show in the editor)
-		Destroy(GameObject.Find("ResetButton").gameObject);
+		if (GameObject.Find("ResetButton") != null) Destroy(GameObject.Find("ResetButton").gameObject);
 
 		if (Strings.MyLanguage.Value == SystemLanguage.Portuguese) {
 			GameObject.Find("Logo").GetComponent<PackedSprite>().PlayAnim("pt");
@@ -59,7 +59,7 @@ public class TitleScript : MonoBehaviour {
 
 		if (_waitToBack > 0f) {
 			_waitToBack -= Time.deltaTime;
-		} else if (Input.GetKey(KeyCode.Escape) && GameManager.CanBack) {
+		} else if (Input.GetKeyDown(KeyCode.Escape) && GameManager.CanBack) {
 			// Choosing Yes only sets the flag; checkQuit, given as the popup's last callback,
 			// quits when the flag is set.
 			Action quitWhenClose = () => {

@@ -94,6 +94,8 @@ public class TorriLin {
                              ()=>{}, ()=>{}));
                     }
                 }
+                // A lookup reply is never a posted message, whatever its connections.
+                return;
             }
         }
 
@@ -105,6 +107,7 @@ public class TorriLin {
 
             if(IsFollowing)
             {
+                this._verifyIfFollowing = false;
                 GameManager.PopupScript.EnqueueShow(
                     new PopupItem( Strings.Get(StringsKeys.YouAreAlredyFollowingTitle), 
                     Strings.Get(StringsKeys.YouAreAlreadyFollowingContent),

@@ -20,14 +20,13 @@ public class Vortex : MonoBehaviour,
     private Transform _dir;
 
     /// <summary>
-    /// Resolved lazily by name and cached; stays null-safe only while an object named "Player"
-    /// exists.
+    /// Resolved lazily by name and cached; null while no object named "Player" exists.
     /// </summary>
     private Transform DIR
     {
         get
         {
-            if (_dir == null)
+            if (_dir == null && GameObject.Find("Player") != null)
             {
                 _dir = GameObject.Find("Player").transform;
             }

@@ -47,7 +47,7 @@ public class WorldSelectScript : MonoBehaviour
             return;
         }
 
-        if (Input.GetKey(KeyCode.Escape) && GameManager.CanBack)
+        if (Input.GetKeyDown(KeyCode.Escape) && GameManager.CanBack)
         {
             GameManager.PanelManager.BringIn("Title", UIPanelManager.MENU_DIRECTION.RIGHT);
             GameManager.FX_ButtonBackward.Play();

@@ -18,7 +18,7 @@ public class X1 : MonoBehaviour, IHashtableSerializer, IReusableObject<ReusableO
   Transform _dir;
   Transform DIR {
     get {
-      if ( _dir == null ) _dir = GameObject.Find( "Player" ).transform;
+      if ( _dir == null && GameObject.Find( "Player" ) != null ) _dir = GameObject.Find( "Player" ).transform;
       return _dir;
     }
   }

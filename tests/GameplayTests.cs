@@ -15,9 +15,10 @@ namespace Tests
     /// </summary>
     public class GameplayTests : GameTest
     {
-        /// <summary>World 0, stage 1 (it clears in about 1.5 s without input).</summary>
+        /// <summary>World 0, stage 1 (it clears in about 1.5 s without input), rated already, so no rating popup may come by chance.</summary>
         private void PlayFirstStage()
         {
+            PlayerPrefs.SetInt(PlayerPrefsKeys.DoneRating.ToString(), 1);
             this.Do("panel WorldSelect", "click WorldSelect/Platform", "click StageSelect/Stage01", "wait 0.1");
             Assert.Equal("gameplay", Application.loadedLevelName);
         }
@@ -263,6 +264,50 @@ namespace Tests
             {
                 Console.SetOut(console);
             }
+        }
+
+        [Fact]
+        public void FollowingPaysItsPrizeOnceAndAPostAfterAnotherFollowStillPays()
+        {
+            this.PlayFirstStage();
+            this.Do("wait 3.5");
+            GameManager.TorriLin.Follow();
+            this.Do("wait 0.5");
+            Assert.Contains(Strings.Get(StringsKeys.YouReceivedNutsTitle), this.Popup());
+            var nuts = Quantity(ItemType.Nut);
+            this.Do("click Popup/CenterButton", "wait 0.5");
+            Assert.Equal(nuts + Constants.FollowPrize, Quantity(ItemType.Nut));
+
+            GameManager.TorriLin.Follow();
+            this.Do("wait 0.5");
+            Assert.Contains(Strings.Get(StringsKeys.YouAreAlredyFollowingTitle), this.Popup());
+            this.Do("click Popup/CenterButton", "wait 0.5");
+            Assert.True(this.Clicked("LevelClear/TwitterButton"));
+            this.Do("wait 0.5");
+            Assert.Contains(Strings.Get(StringsKeys.MessageSentTitle), this.Popup());
+        }
+
+        /// <summary>X1, SpikesPlatform and SpikedBallSmallPlatform (and the Vortex) wait for a "Player" instead of throwing.</summary>
+        [Theory]
+        [InlineData("00_05")]
+        [InlineData("00_08")]
+        [InlineData("00_25")]
+        public void AnEditorStageWhoseRobotIsRemovedRunsOnWithoutErrors(string stage)
+        {
+            var console = Console.Out;
+            var lines = new StringWriter();
+            Console.SetOut(lines);
+            try
+            {
+                this.Do("scene " + stage, "wait 0.2");
+                UnityEngine.Object.Destroy(GameObject.Find("Player"));
+                this.Do("wait 0.5");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("Exception", lines.ToString());
         }
 
         [Fact]

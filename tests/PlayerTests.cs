@@ -203,6 +203,18 @@ namespace Tests
         }
 
         [Fact]
+        public void InTheCentredBossStageTheCameraGlideEndsToo()
+        {
+            this.Play("World02", 3, 30);
+            this.Wait(0.5f);
+            // As a teleport does.
+            GameManager.CameraFollow.DoFreezeTranslate();
+            Assert.Equal(0f, Time.timeScale);
+            this.Wait(2f);
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
         public void AWaitPlatformHoldsItUntilATapThatLetsItGoWithoutAJump()
         {
             this.Play("Platform", 0, 13);
@@ -316,7 +328,18 @@ namespace Tests
             Assert.True(boss._lives > 0);
             Assert.False(GameManager.IsLevelClear);
 
-            Assert.True(this.WaitFor(() => GameManager.IsLevelClear, 4));
+            // The thrown saw flies out from the SawPoint to its target, which lies above it.
+            var sawTarget = boss._bossX2SawState[0].TargetPosition;
+            var nearest = float.MaxValue;
+            Assert.True(this.WaitFor(() =>
+            {
+                foreach (var saw in Live<BossX2Saw>(ReusableObjectType.BossX2Saw))
+                {
+                    nearest = Mathf.Min(nearest, Vector3.Distance(saw.transform.position, new Vector3(sawTarget[0], sawTarget[1], sawTarget[2])));
+                }
+                return GameManager.IsLevelClear;
+            }, 4));
+            Assert.True(nearest < 1f, "the saw came no nearer its target than " + nearest);
             Assert.True(boss._lives <= 0);
             Assert.Equal(Player.ActionState.Clear, Robot.State);
             Assert.True(GameObject.Find("LevelClear").activeInHierarchy);

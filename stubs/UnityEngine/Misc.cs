@@ -41,7 +41,7 @@ namespace UnityEngine
         }
 
         private static readonly List<Press> _presses = new List<Press>();
-        private static readonly HashSet<string> _down = new HashSet<string>(), _held = new HashSet<string>(), _up = new HashSet<string>();
+        private static readonly HashSet<string> _down = new HashSet<string>(), _up = new HashSet<string>();
 
         public static Vector3 mousePosition { get; set; }
 
@@ -50,7 +50,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { Queue("key" + key); }
         public static void PressButton(string buttonName) { Queue("button" + buttonName); }
 
-        public static bool GetKey(KeyCode key) { return _held.Contains("key" + key); }
         public static bool GetKeyDown(KeyCode key) { return _down.Contains("key" + key); }
         public static bool GetButtonDown(string buttonName) { return _down.Contains("button" + buttonName); }
         public static bool GetButtonUp(string buttonName) { return _up.Contains("button" + buttonName); }
@@ -62,15 +61,10 @@ namespace UnityEngine
         internal static void NextFrame()
         {
             _down.Clear();
-            _held.Clear();
             _up.Clear();
             foreach (var p in _presses)
             {
-                if (p.Stage == 0)
-                {
-                    _down.Add(p.Id);
-                    _held.Add(p.Id);
-                }
+                if (p.Stage == 0) _down.Add(p.Id);
                 else _up.Add(p.Id);
                 p.Stage++;
             }
@@ -81,7 +75,6 @@ namespace UnityEngine
         {
             _presses.Clear();
             _down.Clear();
-            _held.Clear();
             _up.Clear();
             mousePosition = Vector3.zero;
         }
