@@ -36,8 +36,8 @@ public class GameManager : MonoBehaviour
     private static SkillsManager _skillsManager;
     private static Score _score;
     private static CheckPoint _checkPoint;
-    private static TorriLin _torriLin;
-    private static BradaVia _bradaVia;
+    private static TwitterHelper _twitterHelper;
+    private static FacebookHelper _facebookHelper;
     private static ReusableObjectsFactory<ReusableObjectType> _reusableObjectsFactory;
     private static MusicGamePlay _musicMenu;
     private static IList<WallBackgroundManager> _parallaxGroups;
@@ -76,15 +76,15 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>Made once: it listens to the static events of the Twitter plugin.</summary>
-    public static TorriLin TorriLin
+    public static TwitterHelper TwitterHelper
     {
-        get { return _torriLin ?? (_torriLin = new TorriLin()); }
+        get { return _twitterHelper ?? (_twitterHelper = new TwitterHelper()); }
     }
 
     /// <summary>Made once: it listens to the static events of the Facebook plugin.</summary>
-    public static BradaVia BradaVia
+    public static FacebookHelper FacebookHelper
     {
-        get { return _bradaVia ?? (_bradaVia = new BradaVia()); }
+        get { return _facebookHelper ?? (_facebookHelper = new FacebookHelper()); }
     }
 
     /// <summary>The pool of level objects: only while a GameManager of the "gameplay" scene lives.</summary>

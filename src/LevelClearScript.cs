@@ -537,7 +537,7 @@ public class LevelClearScript : MonoBehaviour
 		if (this._canDoTwitter)
 		{
 			this._canDoTwitter = false;
-			GameManager.TorriLin.PostMessage(this.SocialNetworkMessage);
+			GameManager.TwitterHelper.PostMessage(this.SocialNetworkMessage);
 		}
 	}
 
@@ -546,7 +546,7 @@ public class LevelClearScript : MonoBehaviour
 		if (this._canDoFacebook)
 		{
 			this._canDoFacebook = false;
-			GameManager.BradaVia.PostMessage(this.SocialNetworkMessage);
+			GameManager.FacebookHelper.PostMessage(this.SocialNetworkMessage);
 		}
 	}
 }

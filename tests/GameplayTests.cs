@@ -271,14 +271,14 @@ namespace Tests
         {
             this.PlayFirstStage();
             this.Do("wait 3.5");
-            GameManager.TorriLin.Follow();
+            GameManager.TwitterHelper.Follow();
             this.Do("wait 0.5");
             Assert.Contains(Strings.Get(StringsKeys.YouReceivedNutsTitle), this.Popup());
             var nuts = Quantity(ItemType.Nut);
             this.Do("click Popup/CenterButton", "wait 0.5");
             Assert.Equal(nuts + Constants.FollowPrize, Quantity(ItemType.Nut));
 
-            GameManager.TorriLin.Follow();
+            GameManager.TwitterHelper.Follow();
             this.Do("wait 0.5");
             Assert.Contains(Strings.Get(StringsKeys.YouAreAlredyFollowingTitle), this.Popup());
             this.Do("click Popup/CenterButton", "wait 0.5");

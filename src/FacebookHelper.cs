@@ -4,7 +4,7 @@ using UnityEngine;
 using SignalwareSchemes;
 using RalviDex;
 
-public class BradaVia 
+public class FacebookHelper 
 {
     private string _tempMessage;
 
@@ -12,7 +12,7 @@ public class BradaVia
 	/// The handlers are added to static events, so each extra instance would answer every login and
 	/// share again.
 	/// </summary>
-	public BradaVia () 
+	public FacebookHelper () 
     {
         FacebookCombo.init();
 

@@ -5,7 +5,7 @@ using UnityEngine;
 using SignalwareSchemes;
 using RalviDex;
     
-public class TorriLin {
+public class TwitterHelper {
     private string _tempMessage;
     private bool _verifyIfFollowing;
     private System.Action _runWhenLogged;
@@ -14,7 +14,7 @@ public class TorriLin {
     /// The handlers are added to static events, so each extra instance would handle every login and
     /// request again.
     /// </summary>
-    public TorriLin () 
+    public TwitterHelper () 
     {
         // Setta a CONSUMER KEY e CONSUMER SECRET
         TwitterCombo.init( Constants.TwitterConsumerKey , Constants.TwitterConsumerSecret );
