@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SignalwareSchemes;
+using Prime31;
 using RalviDex;
 
 public class FacebookHelper 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using SignalwareSchemes;
+using Prime31;
 using RalviDex;
     
 public class TwitterHelper {

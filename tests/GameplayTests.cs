@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
-using SignalwareSchemes;
+using Prime31;
 using UnityEngine;
 using Xunit;
 

@@ -1,14 +1,14 @@
 // Stand-in for the Twitter and Facebook sign-in plugins (TwitterCombo, FacebookCombo in namespace
-// SignalwareSchemes; TwitterAndroid, TwitterManager, FacebookManager). Nothing leaves the machine: the
+// Prime31; TwitterAndroid, TwitterManager, FacebookManager). Nothing leaves the machine: the
 // player is signed out at start, the login call signs in (the login event is raised on the next frame),
 // and a post or request of a signed-in player raises the finished or share event on the next frame with
 // the data the request implies. The local account follows nobody. Each call writes one line.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using SignalwareSchemes;
+using Prime31;
 
-namespace SignalwareSchemes
+namespace Prime31
 {
     public static class TwitterCombo
     {
