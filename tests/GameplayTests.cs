@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The gameplay jobs (issue 3), through the start program's scenes behind the licence check.
+    /// The gameplay, played through the start program's scenes behind the licence check.
     /// </summary>
     public class GameplayTests : GameTest
     {

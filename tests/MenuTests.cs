@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The menu jobs, through the "menu" scene of the start program.
+    /// The menu, played through the "menu" scene of the start program.
     /// </summary>
     public class MenuTests : GameTest
     {

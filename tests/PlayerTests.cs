@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The robot's jobs, played through the start program's "gameplay" scene on the level data,
+    /// The robot, played through the start program's "gameplay" scene on the level data,
     /// from the world select behind the licence check. Times are seconds after the stage button.
     /// </summary>
     public class PlayerTests : GameTest

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: items, skills, records, worlds, the score and the level data.
+    /// The rules the game rests on: items, skills, records, worlds, the score and the level data.
     /// </summary>
     public class RuleTests : GameTest
     {
