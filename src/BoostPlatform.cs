@@ -131,15 +131,13 @@ public class BoostPlatform : MonoBehaviour, IHashtableSerializer, IReusableObjec
     public bool IsActive { get; private set; }
 
     public void OnCollisionEnter(Collision collision) {
-        string tag = collision.gameObject.tag;
-        if (tag == "Player") {
+        if (collision.gameObject.tag == "Player") {
             this._sprite.PlayAnim("active");
         }
     }
 
     public void OnCollisionExit(Collision collision) {
-        string tag = collision.gameObject.tag;
-        if (tag == "Player") {
+        if (collision.gameObject.tag == "Player") {
             this._sprite.PlayAnim("idle");
         }
     }

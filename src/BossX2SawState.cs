@@ -61,7 +61,7 @@ public class BossX2SawState : IHashtableSerializer
 		}
     set
     {
-      Hashtable husk = value as Hashtable;
+      Hashtable husk = value;
 
       // The loaded array takes the length of the stored list, so a list shorter than three
       // elements makes ToString throw when it indexes [2].

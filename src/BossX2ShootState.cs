@@ -48,7 +48,7 @@ public class BossX2ShootState : IHashtableSerializer
     // Array lengths come from the stored lists; ToString expects at least three elements in each.
     set
     {
-      Hashtable husk = value as Hashtable;
+      Hashtable husk = value;
 
       ArrayList tp = (ArrayList)husk ["TriggerPosition"];
       TriggerPosition = new float[tp.Count];

@@ -53,7 +53,7 @@ public class BossX2WalkState : IHashtableSerializer
 		}
     set
     {
-      Hashtable husk = value as Hashtable;
+      Hashtable husk = value;
 
       // Array lengths follow the stored lists; fewer than three entries breaks ToString.
       ArrayList tp = (ArrayList)husk ["TriggerPosition"];

@@ -413,7 +413,7 @@ public class BossX3 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 		}
 
 		set {
-			Hashtable data = value as Hashtable;
+			Hashtable data = value;
 			name = Convert.ToString (data ["Name"]);
 			transform.position = new Vector3 (Convert.ToSingle (data ["X"]), 
                                         Convert.ToSingle (data ["Y"]), 

@@ -80,12 +80,12 @@ public class BridgeTriggerPlatform : MonoBehaviour, IHashtableSerializer, IReusa
             obj["RotationY"] = this.transform.eulerAngles.y;
             obj["RotationZ"] = this.transform.eulerAngles.z;
             // The color is stored as a nested table with float r, g, b and a entries.
-            Hashtable obj2 = new Hashtable();
-            obj2["r"] = this.MyColor.r;
-            obj2["g"] = this.MyColor.g;
-            obj2["b"] = this.MyColor.b;
-            obj2["a"] = this.MyColor.a;
-            obj["Color"] = obj2;
+            Hashtable colorTable = new Hashtable();
+            colorTable["r"] = this.MyColor.r;
+            colorTable["g"] = this.MyColor.g;
+            colorTable["b"] = this.MyColor.b;
+            colorTable["a"] = this.MyColor.a;
+            obj["Color"] = colorTable;
             obj["ReusableObjectType"] = (int)this.Type;
             return obj;
         }
@@ -98,8 +98,8 @@ public class BridgeTriggerPlatform : MonoBehaviour, IHashtableSerializer, IReusa
             if (this._packedSprite == null) {
                 this._packedSprite = this.GetComponent<PackedSprite>();
             }
-            Hashtable obj2 = (Hashtable)obj["Color"];
-            this._packedSprite.Color = new Color(Convert.ToSingle(obj2["r"]), Convert.ToSingle(obj2["g"]), Convert.ToSingle(obj2["b"]), Convert.ToSingle(obj2["a"]));
+            Hashtable colorTable = (Hashtable)obj["Color"];
+            this._packedSprite.Color = new Color(Convert.ToSingle(colorTable["r"]), Convert.ToSingle(colorTable["g"]), Convert.ToSingle(colorTable["b"]), Convert.ToSingle(colorTable["a"]));
             // Outside the gameplay scene this activates the trigger, which also copies the loaded
             // color into MyColor.
             this.Start();

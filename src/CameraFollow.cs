@@ -126,25 +126,22 @@ public class CameraFollow : MonoBehaviour
         Vector3 mPosition;
         if ( this._isCenter )
         {
-            Vector3 trueDirection = dirPosition + new Vector3 ( 0, 0, -1 );
-            mPosition = trueDirection;
+            mPosition = dirPosition + new Vector3 ( 0, 0, -1 );
         }
         else if ( this._dir.DirectionType == DirectionType.Left || this._dir.DirectionType == DirectionType.Right) {
             // The target leads the robot by ScreenWidth/3.2 in its facing direction. Vertical
             // directions lead on y, also using Direction.x.
-            Vector3 trueDirection = dirPosition + new Vector3 ( 
+            mPosition = dirPosition + new Vector3 ( 
                 ( this._dir.Direction.x * ( GameManager.ScreenWidth / 3.2f ) ) ,
                 0,
                 -1
             );
-            mPosition = trueDirection;
         } else {
-            Vector3 trueDirection = dirPosition + new Vector3 ( 
+            mPosition = dirPosition + new Vector3 ( 
                 0,
                 ( this._dir.Direction.x * ( GameManager.ScreenHeight / 3.2f ) ) ,
                 -1
             );
-            mPosition = trueDirection;
         }
 
         Vector3 cPosition = this.transform.position;
@@ -153,17 +150,17 @@ public class CameraFollow : MonoBehaviour
         Vector3 vector = ( mPosition - cPosition ).normalized;
 
         // Calcula a distancia
-        float distanceToShake = Vector3.Distance ( mPosition , cPosition );
+        float distanceToTarget = Vector3.Distance ( mPosition , cPosition );
 
         // The step grows with distance: 0.8 * (1 + 1.8d) units per second, so d = 5 gives 8.
-        float dispTotal = this._speed * (1f + distanceToShake * 1.8f) * deltaTime;
+        float dispTotal = this._speed * (1f + distanceToTarget * 1.8f) * deltaTime;
         if ( Time.deltaTime == 0 ) {
             // A minimum step while frozen ensures the camera still reaches its target.
             dispTotal = Mathf.Max ( dispTotal , 0.005f );
         }
 
         // Calcula o shake da câmera
-        if ( distanceToShake < dispTotal ) {
+        if ( distanceToTarget < dispTotal ) {
             if ( this._isFreezeTranslate ) {
                 Time.timeScale = 1;
                 this._isFreezeTranslate = false;

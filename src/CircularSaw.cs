@@ -250,7 +250,7 @@ public class CircularSaw : MonoBehaviour, IHashtableSerializer, IReusableObject<
       return hash;
     }
     set {
-      Hashtable hash = (Hashtable)value;
+      Hashtable hash = value;
       name = Convert.ToString( hash["Name"] );
       transform.eulerAngles = new Vector3( Convert.ToSingle( hash["RotationX"] ), Convert.ToSingle( hash["RotationY"] ), Convert.ToSingle( hash["RotationZ"] ) );
       ArrayList positions = (ArrayList)hash["SequencePositions"];

@@ -45,15 +45,13 @@ public class DirectionSwitchPlatform : MonoBehaviour, IHashtableSerializer, IReu
     public bool IsActive { get; private set; }
 
     public void OnCollisionEnter(Collision collision) {
-        string tag = collision.gameObject.tag;
-        if (tag == "Player") {
+        if (collision.gameObject.tag == "Player") {
             this._sprite.PlayAnim("active");
         }
     }
 
     public void OnCollisionExit(Collision collision) {
-        string tag = collision.gameObject.tag;
-        if (tag == "Player") {
+        if (collision.gameObject.tag == "Player") {
             // Returns to the static frame rather than an "idle" animation, which this platform
             // does not use.
             this._sprite.RevertToStatic();

@@ -92,9 +92,8 @@ public class DoorPlatform : MonoBehaviour, IHashtableSerializer, IReusableObject
 		}
 		set
 		{
-			// Expects the keys the getter writes; a non-Hashtable value throws, and a missing
-			// number reads as 0.
-			Hashtable ht = value as Hashtable;
+			// Expects the keys the getter writes; a missing number reads as 0.
+			Hashtable ht = value;
 			name = Convert.ToString(ht["Name"]);
 			transform.position = new Vector3(Convert.ToSingle(ht["X"]), Convert.ToSingle(ht["Y"]), Convert.ToSingle(ht["Z"]));
 			transform.eulerAngles = new Vector3(Convert.ToSingle(ht["RotationX"]), Convert.ToSingle(ht["RotationY"]), Convert.ToSingle(ht["RotationZ"]));

@@ -102,7 +102,7 @@ public class DoorTriggerPlatform : MonoBehaviour, IHashtableSerializer, IReusabl
 		set
 		{
 			// Expects the keys the getter writes; the name must keep its match to the door's name.
-			Hashtable ht = value as Hashtable;
+			Hashtable ht = value;
 			name = Convert.ToString(ht["Name"]);
 			transform.position = new Vector3(Convert.ToSingle(ht["X"]), Convert.ToSingle(ht["Y"]), Convert.ToSingle(ht["Z"]));
 			transform.eulerAngles = new Vector3(Convert.ToSingle(ht["RotationX"]), Convert.ToSingle(ht["RotationY"]), Convert.ToSingle(ht["RotationZ"]));

@@ -93,7 +93,7 @@ public class GravitySwitchPlatform : MonoBehaviour, IHashtableSerializer, IReusa
 		{
 			// Expects the keys the getter writes; a missing number reads as 0 and the stored type
 			// is not read back.
-			Hashtable ht = value as Hashtable;
+			Hashtable ht = value;
 			name = Convert.ToString(ht["Name"]);
 			transform.position = new Vector3(Convert.ToSingle(ht["X"]), Convert.ToSingle(ht["Y"]), Convert.ToSingle(ht["Z"]));
 			transform.eulerAngles = new Vector3(Convert.ToSingle(ht["RotationX"]), Convert.ToSingle(ht["RotationY"]), Convert.ToSingle(ht["RotationZ"]));

@@ -64,7 +64,7 @@ public class NormalPlatform : MonoBehaviour, IHashtableSerializer, IReusableObje
 		}
 		set
 		{
-			Hashtable ht = value as Hashtable;
+			Hashtable ht = value;
 			// Expects the keys the getter writes; a missing number reads as 0.
 			name = Convert.ToString(ht["Name"]);
 			transform.position = new Vector3(Convert.ToSingle(ht["X"]), Convert.ToSingle(ht["Y"]), Convert.ToSingle(ht["Z"]));

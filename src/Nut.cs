@@ -65,7 +65,7 @@ public class Nut : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusable
             var direction = (charPos - localPos).normalized;
             // Speed grows by 30 units per second each second, so the nut accelerates toward the
             // player.
-            _speed += 30 * deltaTime;
+            _speed += Constants.NutAcc * deltaTime;
 
             float step = _speed * deltaTime;
 
@@ -210,7 +210,7 @@ public class Nut : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusable
         }
         set
         {
-            Hashtable dado = (Hashtable)value;
+            Hashtable dado = value;
             name = Convert.ToString(dado["Name"]);
             transform.position = new Vector3(Convert.ToSingle(dado["X"]), Convert.ToSingle(dado["Y"]), Convert.ToSingle(dado["Z"]));
             transform.eulerAngles = new Vector3(Convert.ToSingle(dado["RotationX"]), Convert.ToSingle(dado["RotationY"]), Convert.ToSingle(dado["RotationZ"]));

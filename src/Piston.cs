@@ -225,7 +225,7 @@ public class Piston : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
       return hash;
     }
     set {
-      Hashtable hash = (Hashtable)value;
+      Hashtable hash = value;
       name = Convert.ToString( hash["Name"] );
       transform.eulerAngles = new Vector3( Convert.ToSingle( hash["RotationX"] ), Convert.ToSingle( hash["RotationY"] ), Convert.ToSingle( hash["RotationZ"] ) );
       Hashtable chargeHash = (Hashtable)hash["ChargePosition"];

@@ -187,7 +187,7 @@ public class SpeedPlatform : MonoBehaviour, IHashtableSerializer, IReusableObjec
 		}
 		set
 		{
-			Hashtable ht = value as Hashtable;
+			Hashtable ht = value;
 			name = Convert.ToString(ht["Name"]);
 			transform.position = new Vector3(Convert.ToSingle(ht["X"]), Convert.ToSingle(ht["Y"]), Convert.ToSingle(ht["Z"]));
 			transform.eulerAngles = new Vector3(Convert.ToSingle(ht["RotationX"]), Convert.ToSingle(ht["RotationY"]), Convert.ToSingle(ht["RotationZ"]));

@@ -117,7 +117,7 @@ public class SpikedBallSmallPlatform : MonoBehaviour, IHashtableSerializer, Ralv
 			return hashtable;
 		}
 		set {
-			Hashtable hashtable = (Hashtable) value;
+			Hashtable hashtable = value;
 			
 			name = Convert.ToString( hashtable["Name"] );
 			

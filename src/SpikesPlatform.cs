@@ -117,7 +117,7 @@ public class SpikesPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Reus
 			return hashtable;
 		}
 		set {
-			Hashtable hashtable = (Hashtable) value;
+			Hashtable hashtable = value;
 			
 			name = Convert.ToString( hashtable["Name"] );
 			

@@ -197,7 +197,7 @@ public class TNTPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Reusabl
 			return hashtable;
 		}
 		set {
-			Hashtable hashtable = (Hashtable) value;
+			Hashtable hashtable = value;
 			
 			name = Convert.ToString( hashtable["Name"] );
 			

@@ -117,7 +117,7 @@ public class TeleportPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Re
 			return hashtable;
 		}
 		set {
-			Hashtable hashtable = (Hashtable) value;
+			Hashtable hashtable = value;
 			
 			name = Convert.ToString( hashtable["Name"] );
 			

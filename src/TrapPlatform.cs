@@ -108,7 +108,7 @@ public class TrapPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Reusab
 			return hashtable;
 		}
 		set {
-			Hashtable hashtable = (Hashtable) value;
+			Hashtable hashtable = value;
 			
 			name = Convert.ToString( hashtable["Name"] );
 			

@@ -98,7 +98,7 @@ public class WaitPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Reusab
 			return hashtable;
 		}
 		set {
-			Hashtable hashtable = (Hashtable) value;
+			Hashtable hashtable = value;
 			
 			name = Convert.ToString( hashtable["Name"] );
 			

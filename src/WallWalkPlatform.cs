@@ -96,7 +96,7 @@ public class WallWalkPlatform : MonoBehaviour, IHashtableSerializer, RalviDex.Re
 			return hashtable;
 		}
 		set {
-			Hashtable hashtable = (Hashtable) value;
+			Hashtable hashtable = value;
 			
 			name = Convert.ToString( hashtable["Name"] );
 			

@@ -293,7 +293,7 @@ public class X1 : MonoBehaviour, IHashtableSerializer, IReusableObject<ReusableO
       // Clears leftover motion and the cached force before new values are loaded.
       rigidbody.velocity = Vector3.zero;
       _downForce = null;
-      Hashtable hash = (Hashtable)value;
+      Hashtable hash = value;
       name = Convert.ToString( hash["Name"] );
       transform.position = new Vector3( Convert.ToSingle( hash["X"] ), Convert.ToSingle( hash["Y"] ), Convert.ToSingle( hash["Z"] ) );
       transform.eulerAngles = new Vector3( Convert.ToSingle( hash["RotationX"] ), Convert.ToSingle( hash["RotationY"] ), Convert.ToSingle( hash["RotationZ"] ) );
