@@ -48,9 +48,9 @@ public class LevelClearScript : MonoBehaviour
 
 	private TrophyType _myTrophy;
 
-	private int _temp;
+	private int _counter;
 
-	private int _tempTotal;
+	private int _runningTotal;
 
 	private int _state;
 
@@ -116,7 +116,7 @@ public class LevelClearScript : MonoBehaviour
 
 	/// <summary>
 	/// Runs the count-up state machine: 1 agility, 2 nuts, 3 platforms, 4 best total, 5 golden
-	/// nuts, 6 clock, 0 idle. Each counting state carries _temp into the next one after zeroing it.
+	/// nuts, 6 clock, 0 idle. Each counting state carries _counter into the next one after zeroing it.
 	/// </summary>
 	void Update()
 	{
@@ -134,62 +134,62 @@ public class LevelClearScript : MonoBehaviour
 				break;
 			//agility
 			case 1:
-				this._temp += count;
-				this._tempTotal += count;
-				if (this._temp >= GameManager.Score.CurrentAgility)
+				this._counter += count;
+				this._runningTotal += count;
+				if (this._counter >= GameManager.Score.CurrentAgility)
 				{
 					// Takes the overshoot back out of the running total, so the total stays the
 					// exact sum of the finished parts.
-					this._tempTotal -= this._temp - GameManager.Score.CurrentAgility;
-					this._temp = GameManager.Score.CurrentAgility;
+					this._runningTotal -= this._counter - GameManager.Score.CurrentAgility;
+					this._counter = GameManager.Score.CurrentAgility;
 					this._state = 2;
-					this._timeLabel.Text = this._temp.ToString();
-					this._temp = 0;
+					this._timeLabel.Text = this._counter.ToString();
+					this._counter = 0;
 				}
 				else
 				{
-					this._timeLabel.Text = this._temp.ToString();
+					this._timeLabel.Text = this._counter.ToString();
 				}
 				break;
 			//nuts
 			case 2:
-				this._temp += count;
-				this._tempTotal += count;
-				if (this._temp >= GameManager.Score.CurrentNuts)
+				this._counter += count;
+				this._runningTotal += count;
+				if (this._counter >= GameManager.Score.CurrentNuts)
 				{
-					this._tempTotal -= this._temp - GameManager.Score.CurrentNuts;
-					this._temp = GameManager.Score.CurrentNuts;
+					this._runningTotal -= this._counter - GameManager.Score.CurrentNuts;
+					this._counter = GameManager.Score.CurrentNuts;
 					this._state = 3;
-					this._nutsLabel.Text = this._temp.ToString();
-					this._temp = 0;
+					this._nutsLabel.Text = this._counter.ToString();
+					this._counter = 0;
 				}
 				else
 				{
-					this._nutsLabel.Text = this._temp.ToString();
+					this._nutsLabel.Text = this._counter.ToString();
 				}
 				break;
 			//platforms
 			case 3:
-				this._temp += count;
-				this._tempTotal += count;
-				if (this._temp >= GameManager.Score.CurrentEfficiency)
+				this._counter += count;
+				this._runningTotal += count;
+				if (this._counter >= GameManager.Score.CurrentEfficiency)
 				{
-					this._tempTotal -= this._temp - GameManager.Score.CurrentEfficiency;
-					this._temp = GameManager.Score.CurrentEfficiency;
+					this._runningTotal -= this._counter - GameManager.Score.CurrentEfficiency;
+					this._counter = GameManager.Score.CurrentEfficiency;
 					this._state = 4;
-					this._platformsLabel.Text = this._temp.ToString();
-					this._temp = 0;
+					this._platformsLabel.Text = this._counter.ToString();
+					this._counter = 0;
 				}
 				else
 				{
-					this._platformsLabel.Text = this._temp.ToString();
+					this._platformsLabel.Text = this._counter.ToString();
 				}
 				break;
 			//best total
 			case 4:
-				// By now _tempTotal is agility + nuts + efficiency. This throws if
+				// By now _runningTotal is agility + nuts + efficiency. This throws if
 				// CurrentTotalscore is not that same sum.
-				if (GameManager.Score.CurrentTotalscore != this._tempTotal)
+				if (GameManager.Score.CurrentTotalscore != this._runningTotal)
 				{
 					throw new Exception("alguma coisa errada");
 				}
@@ -203,7 +203,7 @@ public class LevelClearScript : MonoBehaviour
 					this._totalScoreEffect.PlayAnim("effect");
 				}
 				this._state = 5;
-				this._temp = 0;
+				this._counter = 0;
 				break;
 			//animating golden nuts
 			case 5:
@@ -216,46 +216,46 @@ public class LevelClearScript : MonoBehaviour
 			case 6:
 				// The clock counts in milliseconds and runs 60 times faster than the score
 				// counters.
-				this._temp += count*60;
-				if (this._temp >= GameManager.Score.TimeSpent*1000)
+				this._counter += count*60;
+				if (this._counter >= GameManager.Score.TimeSpent*1000)
 				{
-					this._temp = Mathf.RoundToInt(GameManager.Score.TimeSpent*1000);
+					this._counter = Mathf.RoundToInt(GameManager.Score.TimeSpent*1000);
 					this._state = 0;
 					// Cuts the leading "hh:" from the TimeSpan text, keeps at most "mm:ss.ff", and
 					// adds ".00" when there is no fraction, so 65000 ms shows as "01:05.00".
-					var temp = TimeSpan.FromMilliseconds(this._temp).ToString().Substring(3);
-					temp = temp.Length > 8 ? temp.Substring(0, 8) : temp;
-					temp = temp.Length == 5 ? temp + ".00" : temp;
-					this._clockLabel.Text = temp;
+					var clockText = TimeSpan.FromMilliseconds(this._counter).ToString().Substring(3);
+					clockText = clockText.Length > 8 ? clockText.Substring(0, 8) : clockText;
+					clockText = clockText.Length == 5 ? clockText + ".00" : clockText;
+					this._clockLabel.Text = clockText;
 					// A SavedClock of 0 means there was no earlier time, so any finish counts as a
 					// record.
 					if (GameManager.Score.CurrentClock < GameManager.Score.SavedClock ||
 						GameManager.Score.SavedClock == 0)
 					{
-						temp = TimeSpan.FromMilliseconds(GameManager.LevelManager.LevelStatistic.BestClock).ToString().Substring(3);
-						temp = temp.Length > 8 ? temp.Substring(0, 8) : temp;
-						this._bestClockLabel.Text = temp.Length == 5 ? temp + ".00" : temp;
+						clockText = TimeSpan.FromMilliseconds(GameManager.LevelManager.LevelStatistic.BestClock).ToString().Substring(3);
+						clockText = clockText.Length > 8 ? clockText.Substring(0, 8) : clockText;
+						this._bestClockLabel.Text = clockText.Length == 5 ? clockText + ".00" : clockText;
 						GameManager.FX_Record_Time.PlayFX();
 						this._clockEffect.Hide(false);
 						this._clockEffect.PlayAnim("effect");
 					}
-					this._temp = 0;
+					this._counter = 0;
 					GameManager.FX_Count.StopFX();
 				}
 				else
 				{
-					var temp = TimeSpan.FromMilliseconds(this._temp).ToString().Substring(3);
-					temp = temp.Length > 8 ? temp.Substring(0, 8) : temp;
-					temp = temp.Length == 5 ? temp + ".00" : temp;
-					this._clockLabel.Text = temp;
+					var clockText = TimeSpan.FromMilliseconds(this._counter).ToString().Substring(3);
+					clockText = clockText.Length > 8 ? clockText.Substring(0, 8) : clockText;
+					clockText = clockText.Length == 5 ? clockText + ".00" : clockText;
+					this._clockLabel.Text = clockText;
 				}
 				break;
 		}
 		//total
 		if (this._state <= 4)
 		{
-			this._totalLabel.Text = this._tempTotal.ToString();
-			this.SetTrophy(this._tempTotal);
+			this._totalLabel.Text = this._runningTotal.ToString();
+			this.SetTrophy(this._runningTotal);
 		}
 
 		// The Pause/Jump and Reset buttons also skip the count-up; they are not limited to any one
@@ -332,7 +332,7 @@ public class LevelClearScript : MonoBehaviour
 			{
 				if (magnetArea.Price.Value <= nuts.Quantity)
 				{
-					Action leftAction = () =>
+					Action buyAction = () =>
                     {
                         // The price is checked again on purchase, since the popup can be answered
                         // long after it was queued.
@@ -360,7 +360,7 @@ public class LevelClearScript : MonoBehaviour
                             GameManager.FX_PurchaseFail.Play();
                         }
 					};
-					Action rightAction = () =>
+					Action declineAction = () =>
 					{
 						PlayerPrefs.SetInt(PlayerPrefsKeys.CanOfferMagnet.ToString(), 0);
 						PlayerPrefs.Save();
@@ -369,7 +369,7 @@ public class LevelClearScript : MonoBehaviour
 
 					var content = string.Format(Strings.Get(StringsKeys.OfferMagnetAreaContent), magnetArea.Price.Value, nuts.Quantity);
 
-					GameManager.PopupScript.EnqueueShow(new PopupItem(Strings.Get(StringsKeys.OfferMagnetAreaTitle), content, StringsKeys.No, rightAction, StringsKeys.Yes, leftAction, () => { }));
+					GameManager.PopupScript.EnqueueShow(new PopupItem(Strings.Get(StringsKeys.OfferMagnetAreaTitle), content, StringsKeys.No, declineAction, StringsKeys.Yes, buyAction, () => { }));
 					
 					return;
 				}
@@ -438,8 +438,8 @@ public class LevelClearScript : MonoBehaviour
 			GameManager.HUD.gameObject.SetActive(false);
 		}
 		GameManager.FX_Count.PlayFX(0.5f);
-		this._tempTotal = 0;
-		this._temp = 0;
+		this._runningTotal = 0;
+		this._counter = 0;
 		this._state = 1;
 		this._nutsLabel.Text = "0";
 		this._platformsLabel.Text = "0";
@@ -451,12 +451,12 @@ public class LevelClearScript : MonoBehaviour
 		this._goldenNutA.PlayAnim(GameManager.Score.SavedGoldenNutA ? "on" : "off");
 		this._goldenNutB.PlayAnim(GameManager.Score.SavedGoldenNutB ? "on" : "off");
 		this._goldenNutC.PlayAnim(GameManager.Score.SavedGoldenNutC ? "on" : "off");
-		var t = TimeSpan.FromSeconds(0).ToString().Substring(3);
-		t = t.Length > 8 ? t.Substring(0, 8) : t;
-		this._clockLabel.Text = t.Length == 5 ? t + ".00" : t;
-		t = TimeSpan.FromMilliseconds(GameManager.Score.SavedClock).ToString().Substring(3);
-		t = t.Length > 8 ? t.Substring(0, 8) : t;
-		this._bestClockLabel.Text = t.Length == 5 ? t + ".00" : t;
+		var clockText = TimeSpan.FromSeconds(0).ToString().Substring(3);
+		clockText = clockText.Length > 8 ? clockText.Substring(0, 8) : clockText;
+		this._clockLabel.Text = clockText.Length == 5 ? clockText + ".00" : clockText;
+		clockText = TimeSpan.FromMilliseconds(GameManager.Score.SavedClock).ToString().Substring(3);
+		clockText = clockText.Length > 8 ? clockText.Substring(0, 8) : clockText;
+		this._bestClockLabel.Text = clockText.Length == 5 ? clockText + ".00" : clockText;
 		// Reset so SetTrophy can move up again from the saved score, and the trophy shown never
 		// goes down during the count-up.
 		this._myTrophy = TrophyType.None;
@@ -500,8 +500,7 @@ public class LevelClearScript : MonoBehaviour
 			var timeString = time.Minutes + "'" + time.Seconds + "''";
 
 			// The level number is shown from 1, so SelectedLevel is counted from 0.
-			var message = String.Format(Strings.Get(StringsKeys.SocialNetworkStageClear), GameManager.LevelManager.WorldId, GameManager.LevelManager.SelectedLevel + 1, score, timeString, Constants.DisplayName, Constants.Url);
-			return message;
+			return String.Format(Strings.Get(StringsKeys.SocialNetworkStageClear), GameManager.LevelManager.WorldId, GameManager.LevelManager.SelectedLevel + 1, score, timeString, Constants.DisplayName, Constants.Url);
 		}
 	}
 
