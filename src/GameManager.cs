@@ -282,7 +282,7 @@ public class GameManager : MonoBehaviour
     {
         if (_reusableObjectsFactory != null)
         {
-            LevelManager.Do();
+            LevelManager.BuildLevel();
         }
         else if (MusicMenu != null)
         {

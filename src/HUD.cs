@@ -262,7 +262,7 @@ public class HUD : MonoBehaviour
             return;
         }
 
-        GameManager.LevelManager.Do();
+        GameManager.LevelManager.BuildLevel();
         Google.analytics.logEvent(GameManager.LevelManager.Page, "Restart", "Use");
     }
 

@@ -74,7 +74,7 @@ public class LevelManager
 
     public void ResetLevel()
     {
-        Do();
+        BuildLevel();
     }
 
     public void NextLevel()
@@ -109,11 +109,11 @@ public class LevelManager
         }
         else
         {
-            Do();
+            BuildLevel();
         }
     }
 
-    public void Do()
+    public void BuildLevel()
     {
         GameManager.DestroyParallaxGrops();
 
@@ -218,9 +218,7 @@ public class LevelManager
 
                 if (reusableObject is MonoBehaviour)
                 {
-                    MonoBehaviour item = (MonoBehaviour)reusableObject;
-
-                    AddToSpriteManager(item);
+                    AddToSpriteManager((MonoBehaviour)reusableObject);
                 }
             }
         }
@@ -245,9 +243,7 @@ public class LevelManager
 
         // Pooled objects this stage did not use are destroyed, after their sprites are unmanaged
         // so the sprite managers let them go.
-        var notUsedObjetcts = GameManager.ReusableObjectsFactory.GetNotUsedObjects();
-
-        foreach (IReusableObject<ReusableObjectType> item in notUsedObjetcts)
+        foreach (IReusableObject<ReusableObjectType> item in GameManager.ReusableObjectsFactory.GetNotUsedObjects())
         {
             if (item is MonoBehaviour)
             {
@@ -310,13 +306,13 @@ public class LevelManager
         // Ex: Scores
         for (int i = 0; i < mono.transform.childCount; i++)
         {
-            var monohild = mono.transform.GetChild(i).GetComponent<PackedSprite>();
+            var childSprite = mono.transform.GetChild(i).GetComponent<PackedSprite>();
 
-            if (monohild != null)
+            if (childSprite != null)
             {
                 // Recursion follows only children that carry a PackedSprite, so a child without
                 // one hides its own descendants.
-                AddToSpriteManager(monohild);
+                AddToSpriteManager(childSprite);
             }
         }
     }
@@ -499,9 +495,9 @@ public class LevelManager
         {
             AddLevelStatistic(item);
 
-            var item2 = new LevelStatistic(item.WorldId + 1, item.Package, item.Number, item.Agility, item.Nuts, item.Efficiency);
+            var nextWorldCopy = new LevelStatistic(item.WorldId + 1, item.Package, item.Number, item.Agility, item.Nuts, item.Efficiency);
 
-            AddLevelStatistic(item2);
+            AddLevelStatistic(nextWorldCopy);
         }
     }
 
