@@ -43,10 +43,10 @@ namespace MD5
 		{
 			// Standard MD5 starting register values. A new Digest must hold exactly these before
 			// any block is processed, or every hash comes out different.
-			A = ( uint )( 0x67452301 );
-			B = ( uint )( 0xefcdab89 );
-			C = ( uint )( 0x98badcfe );
-			D = ( uint )( 0x10325476 );
+			A = (uint)MD5InitializerConstant.A;
+			B = (uint)MD5InitializerConstant.B;
+			C = (uint)MD5InitializerConstant.C;
+			D = (uint)MD5InitializerConstant.D;
 		} // Digest
 		/// <summary>
 		/// A pretty printout to show the entire hash value.
@@ -56,15 +56,13 @@ namespace MD5
 		/// </returns>
 		public override string ToString ()
 		{
-			string result;
 			// Each word is held little-endian, so its bytes are reversed before printing. X8 keeps
 			// leading zeros, giving 32 uppercase hex characters in A, B, C, D order.
-			result =
+			return
 				MD5Helper.ReverseByte( this.A ).ToString( "X8" )
 				+ MD5Helper.ReverseByte( this.B ).ToString( "X8" )
 				+ MD5Helper.ReverseByte( this.C ).ToString( "X8" )
 				+ MD5Helper.ReverseByte( this.D ).ToString( "X8" );
-			return result;
 		} // ToString
 
 	} // Digest
