@@ -64,30 +64,30 @@ public class CreateLevelButton : MonoBehaviour {
 				    ) {
 					GameObject go = (GameObject)g;
 					Component[] components = go.GetComponents(typeof(IHashtableSerializer));
-					IHashtableSerializer mutator = null;
-					foreach(Component componentx in components){
-						if (componentx is IHashtableSerializer){
-							mutator = (IHashtableSerializer)componentx;
+					IHashtableSerializer serializer = null;
+					foreach(Component component in components){
+						if (component is IHashtableSerializer){
+							serializer = (IHashtableSerializer)component;
 							break;
 						}
 					}
 
 					// One object without a serializer aborts the whole save and leaves no file
 					// written.
-					if (mutator == null) 
+					if (serializer == null) 
 						throw new Exception(name+" dont have originator");
 					
-					serializadeList.Add(mutator.Serialization);
+					serializadeList.Add(serializer.Serialization);
 				}
 			}
 			
 			string fileName = Application.dataPath+"/Resources/SerializadedLevels/"+Application.loadedLevelName+".bytes";
 			// Deleting first means a shorter output never leaves old trailing bytes.
 			File.Delete(fileName);
-			StreamWriter sr = new StreamWriter(fileName);
+			StreamWriter writer = new StreamWriter(fileName);
 			string json =  JSON.JsonEncode(serializadeList);
-			sr.Write(json);
-			sr.Close();
+			writer.Write(json);
+			writer.Close();
 			Debug.Log("Serialization complete:"+fileName);
 		}
 

@@ -73,9 +73,9 @@ namespace RalviDex.ReusableObject
 				Create(type);
 			}
 
-			IReusableObject<T> gameObject = this._reusableObjectsPool[type].Dequeue();
-			this._liveObjects[type].Add(gameObject);
-			return gameObject;
+			IReusableObject<T> reusableObject = this._reusableObjectsPool[type].Dequeue();
+			this._liveObjects[type].Add(reusableObject);
+			return reusableObject;
 		}
 
 		/**
