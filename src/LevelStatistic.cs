@@ -217,7 +217,7 @@ public class LevelStatistic {
         get {
             // There is no trophy until the level has been finished once, whatever the score.
             if (this.BestClock == 0) {
-                return global::TrophyType.None;
+                return TrophyType.None;
             } else {
                 return GameManager.Trophy(this.BestTotalScore);
             }
@@ -227,7 +227,7 @@ public class LevelStatistic {
     public bool Completed {
         get {
             // Completion is derived from BestClock alone. There is no separate flag.
-            return !(this.BestClock == 0);
+            return this.BestClock != 0;
         }
     }
 

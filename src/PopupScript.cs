@@ -79,17 +79,17 @@ public class PopupScript : MonoBehaviour
 			case PopupState.Hide:
 				break;
 			case PopupState.Opening:
-				var m = (this._showPosition - this._camera.localPosition).normalized;
+				var openDirection = (this._showPosition - this._camera.localPosition).normalized;
 				// Speed grows by 200 units/s² and resets to 0 for each open or close, so the slide
 				// starts slow and speeds up.
 				this._ySpeed += this._yAcc*dt;
-				var pix = this._ySpeed*dt;
+				var openStep = this._ySpeed*dt;
 
 				// Snaps to the target once the next step would reach or pass it, so the camera
 				// never overshoots.
-				if (Vector3.Distance(this._showPosition, this._camera.localPosition) > pix)
+				if (Vector3.Distance(this._showPosition, this._camera.localPosition) > openStep)
 				{
-					this._camera.localPosition += m*pix;
+					this._camera.localPosition += openDirection*openStep;
 				}
 				else
 				{
@@ -101,13 +101,13 @@ public class PopupScript : MonoBehaviour
 			case PopupState.Show:
 				break;
 			case PopupState.Closing:
-				var mc = (this._hidePosition - this._camera.localPosition).normalized;
+				var closeDirection = (this._hidePosition - this._camera.localPosition).normalized;
 				this._ySpeed += this._yAcc * dt;
-				var pixc = this._ySpeed * dt;
+				var closeStep = this._ySpeed * dt;
 
-				if (Vector3.Distance(this._hidePosition, this._camera.localPosition) > pixc)
+				if (Vector3.Distance(this._hidePosition, this._camera.localPosition) > closeStep)
 				{
-					this._camera.localPosition += mc * pixc;
+					this._camera.localPosition += closeDirection * closeStep;
 				}
 				else
 				{

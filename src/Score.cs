@@ -113,8 +113,8 @@ public class Score
 
     public void Reset()
     {
-        // The clock starts 0.7 seconds after reset.
-        _waitToStart = 0.7f;
+        // The clock starts WaitToStart seconds after reset, as the robot does.
+        _waitToStart = Constants.WaitToStart;
 
         PlatformsUsed = 0;
         TimeSpent = 0f;
@@ -126,9 +126,9 @@ public class Score
         CurrentGoldenNutB = false;
         CurrentGoldenNutC = false;
 
-        var p = GameObject.Find("HitsText");
-        if(p != null)
-            p.GetComponent<GUIText>().text = PlatformsUsed.ToString();
+        var hitsText = GameObject.Find("HitsText");
+        if(hitsText != null)
+            hitsText.GetComponent<GUIText>().text = PlatformsUsed.ToString();
     }
 
     public void CollectNut()
@@ -154,9 +154,9 @@ public class Score
     public void UsePlatform()
     {
         PlatformsUsed++;
-        var p = GameObject.Find("HitsText");
-        if(p != null)
-            p.GetComponent<GUIText>().text = PlatformsUsed.ToString();
+        var hitsText = GameObject.Find("HitsText");
+        if(hitsText != null)
+            hitsText.GetComponent<GUIText>().text = PlatformsUsed.ToString();
     }
 
     public void EndOfLevel()

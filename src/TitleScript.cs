@@ -22,7 +22,7 @@ public class TitleScript : MonoBehaviour {
 	void OnEnable() {
 		// For 0.2 s after the title appears, Escape is ignored so the press that opened it does
 		// not also open the exit popup.
-		_waitToBack = 0.2f;
+		_waitToBack = Constants.WaitToBack;
 		// The sound state and page view are done in the next Update rather than in OnEnable.
 		_setSoundNextUpdate = true;
 		_logPageViewNextUpdate = true;

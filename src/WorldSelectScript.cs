@@ -18,7 +18,7 @@ public class WorldSelectScript : MonoBehaviour
     {
         // Short grace period so an Escape press still held from the previous panel does not
         // immediately send the player back to the title.
-        _waitToBack = 0.2f;
+        _waitToBack = Constants.WaitToBack;
 
         // The first enable happens when the scene loads, so only later enables log a page view.
         if (_firstOnEnable)
@@ -179,7 +179,7 @@ public class WorldSelectScript : MonoBehaviour
     {
         // Unlike the other handlers, this one sets a hard-coded world id and package instead of
         // reading them from the statistic.
-        var nextWorldStatistic = GameManager.LevelManager.WorldStatistics[3];
+        var worldStatistic = GameManager.LevelManager.WorldStatistics[3];
         if (GameManager.LevelManager.WorldStatistics[3].IsUnlocked)
         {
             GameManager.FX_ButtonForward.Play();
@@ -190,7 +190,7 @@ public class WorldSelectScript : MonoBehaviour
         }
         else
         {
-            ShowLockedPopup(nextWorldStatistic);
+            ShowLockedPopup(worldStatistic);
         }
     }
 

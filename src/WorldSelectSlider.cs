@@ -146,7 +146,7 @@ public class WorldSelectSlider : MonoBehaviour
             PackedSprite locker = worldbutton.Value.transform.FindChild("Locker").
                 GetComponent<PackedSprite>();
 
-            UIProgressBar battery = ((Transform) worldbutton.Value.transform.FindChild("Battery")).
+            UIProgressBar battery = worldbutton.Value.transform.FindChild("Battery").
                 GetComponent< UIProgressBar>();
 
             if (worldStatistic.IsUnlocked)
@@ -162,7 +162,7 @@ public class WorldSelectSlider : MonoBehaviour
                 battery.Color = new Color(1f, 1f ,1f ,1f);
                 // CompletedPercentage is 0 to 100; the progress bar takes 0 to 1, e.g. 45 becomes
                 // 0.45.
-                battery.Value = ((float)worldStatistic.CompletedPercentage) /100f;
+                battery.Value = worldStatistic.CompletedPercentage /100f;
             }
             else
             {

@@ -69,8 +69,8 @@ public class WorldStatistic {
             if (this.Id == 1 || PlayerPrefs.GetInt(Key(PlayerPrefsKeys.WorldUnlocked), 0) == 1) {
                 return true;
             } else {
-                int score = GameManager.ItemsManager[ItemType.GoldenNut].Quantity;
-                return score >= this.GoldenNutsToUnlock;
+                int goldenNuts = GameManager.ItemsManager[ItemType.GoldenNut].Quantity;
+                return goldenNuts >= this.GoldenNutsToUnlock;
             }
         }
     }
