@@ -205,7 +205,7 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 	
 	#endregion
 		
-	#region FixedUpdatetion
+	#region FixedUpdate
 	
 	public void FixedUpdate() {
 		if (IsActive) {
@@ -252,7 +252,7 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 			
 			// Turns the boss to face the player. Facing right mirrors the scale and adds 180
 			// degrees, so the same art still points toward the player.
-			Vector3 rotation = transform.position - _player.position;
+			Vector3 fromPlayer = transform.position - _player.position;
 			if (_player.position.x < transform.position.x) {
 				Vector3 localScale = new Vector3(1, 1, 1);
 				if (transform.localScale != localScale) {
@@ -261,7 +261,7 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 				
 				// Only written when the value changes, to avoid a transform update every step; the
 				// variable is reused here to hold an angle.
-				localScale = new Vector3(0, 0, Mathf.Rad2Deg * Mathf.Atan2(rotation.y, rotation.x));
+				localScale = new Vector3(0, 0, Mathf.Rad2Deg * Mathf.Atan2(fromPlayer.y, fromPlayer.x));
 				if (transform.eulerAngles != localScale) {
 					transform.eulerAngles = localScale;
 				}
@@ -272,7 +272,7 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 					transform.localScale = localScale;
 				}
 				
-				localScale = new Vector3(0, 0, 180.0f + Mathf.Rad2Deg * Mathf.Atan2(rotation.y, rotation.x));
+				localScale = new Vector3(0, 0, 180.0f + Mathf.Rad2Deg * Mathf.Atan2(fromPlayer.y, fromPlayer.x));
 				if (transform.eulerAngles != localScale) {
 					transform.eulerAngles = localScale;
 				}
@@ -340,7 +340,7 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 
 		// Advances and wraps the index, then moves the trigger and target to the next shot's data;
 		// a shot always aims at the target as it stood before this call.
-		_shootStateIndex = (++_shootStateIndex) % _bossX2ShootState.Length;
+		_shootStateIndex = (_shootStateIndex + 1) % _bossX2ShootState.Length;
 		float[] trigger = _bossX2ShootState[_shootStateIndex].TriggerPosition;
 		ShootTrigger.transform.position = new Vector3(trigger[0], trigger[1], trigger[2]);
 		ShootTrigger.transform.rotation = Quaternion.Euler(0, 0, _bossX2ShootState[_shootStateIndex].TriggerRotation);
@@ -357,7 +357,7 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 		float[] sawTarget = _bossX2SawState[_sawStateIndex].TargetPosition;
 		Saw.Reset(new Vector3(sawTarget[0], sawTarget[1], sawTarget[2]), _bossX2SawState[_sawStateIndex].Rotation, _bossX2SawState[_sawStateIndex].B, _bossX2SawState[_sawStateIndex].Speed);
 		
-		_sawStateIndex = (++_sawStateIndex) % _bossX2SawState.Length;
+		_sawStateIndex = (_sawStateIndex + 1) % _bossX2SawState.Length;
 		float[] trigger = _bossX2SawState[_sawStateIndex].TriggerPosition;
 		SawTrigger.transform.position = new Vector3(trigger[0], trigger[1], trigger[2]);
 		SawTrigger.transform.rotation = Quaternion.Euler(0, 0, _bossX2SawState[_sawStateIndex].TriggerRotation);
@@ -474,31 +474,31 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 			table["Name"] = name;
 			// The saved position is the first route's end point rather than the current position,
 			// because Activate starts the boss there anyway.
-			float[] walkState = _bossX2WalkState[0].EndPosition;
-			Vector3 a = new Vector3(walkState[0], walkState[1], walkState[2]);
-			table["X"] = a.x;
-			table["Y"] = a.y;
-			table["Z"] = a.z;
-			table["RotationX"] = (int)0;
-			table["RotationY"] = (int)0;
-			table["RotationZ"] = (int)0;
+			float[] endPosition = _bossX2WalkState[0].EndPosition;
+			Vector3 position = new Vector3(endPosition[0], endPosition[1], endPosition[2]);
+			table["X"] = position.x;
+			table["Y"] = position.y;
+			table["Z"] = position.z;
+			table["RotationX"] = 0;
+			table["RotationY"] = 0;
+			table["RotationZ"] = 0;
 			table["ReusableObjectType"] = (int)Type;
 			table["Lives"] = _lives;
-			System.Collections.ArrayList withWalkState = new System.Collections.ArrayList();
+			System.Collections.ArrayList walkStates = new System.Collections.ArrayList();
 			foreach (BossX2WalkState state in _bossX2WalkState) {
-				withWalkState.Add(state.Serialization);
+				walkStates.Add(state.Serialization);
 			}
-			table["BossX2WalkState"] = withWalkState;
-			System.Collections.ArrayList withShootState = new System.Collections.ArrayList();
+			table["BossX2WalkState"] = walkStates;
+			System.Collections.ArrayList shootStates = new System.Collections.ArrayList();
 			foreach (BossX2ShootState state in _bossX2ShootState) {
-				withShootState.Add(state.Serialization);
+				shootStates.Add(state.Serialization);
 			}
-			table["BossX2ShootState"] = withShootState;
-			System.Collections.ArrayList withSawState = new System.Collections.ArrayList();
+			table["BossX2ShootState"] = shootStates;
+			System.Collections.ArrayList sawStates = new System.Collections.ArrayList();
 			foreach (BossX2SawState state in _bossX2SawState) {
-				withSawState.Add(state.Serialization);
+				sawStates.Add(state.Serialization);
 			}
-			table["BossX2SawState"] = withSawState;
+			table["BossX2SawState"] = sawStates;
 			return table;
 		}
 		set {
@@ -513,27 +513,27 @@ public class BossX2 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
 			
 			// Replaces all three state arrays; each key must hold an ArrayList of hashtables, or
 			// the casts throw.
-			System.Collections.ArrayList withWalkState = (System.Collections.ArrayList) table["BossX2WalkState"];
-			_bossX2WalkState = new BossX2WalkState[withWalkState.Count];
-			for (int i = 0; i < withWalkState.Count; i++) {
+			System.Collections.ArrayList walkStates = (System.Collections.ArrayList) table["BossX2WalkState"];
+			_bossX2WalkState = new BossX2WalkState[walkStates.Count];
+			for (int i = 0; i < walkStates.Count; i++) {
 				BossX2WalkState state = new BossX2WalkState();
-				state.Serialization = (System.Collections.Hashtable) withWalkState[i];
+				state.Serialization = (System.Collections.Hashtable) walkStates[i];
 				_bossX2WalkState[i] = state;
 			}
 			
-			System.Collections.ArrayList withShootState = (System.Collections.ArrayList) table["BossX2ShootState"];
-			_bossX2ShootState = new BossX2ShootState[withShootState.Count];
-			for (int i = 0; i < withShootState.Count; i++) {
+			System.Collections.ArrayList shootStates = (System.Collections.ArrayList) table["BossX2ShootState"];
+			_bossX2ShootState = new BossX2ShootState[shootStates.Count];
+			for (int i = 0; i < shootStates.Count; i++) {
 				BossX2ShootState state = new BossX2ShootState();
-				state.Serialization = (System.Collections.Hashtable) withShootState[i];
+				state.Serialization = (System.Collections.Hashtable) shootStates[i];
 				_bossX2ShootState[i] = state;
 			}
 			
-			System.Collections.ArrayList withSawState = (System.Collections.ArrayList) table["BossX2SawState"];
-			_bossX2SawState = new BossX2SawState[withSawState.Count];
-			for (int i = 0; i < withSawState.Count; i++) {
+			System.Collections.ArrayList sawStates = (System.Collections.ArrayList) table["BossX2SawState"];
+			_bossX2SawState = new BossX2SawState[sawStates.Count];
+			for (int i = 0; i < sawStates.Count; i++) {
 				BossX2SawState state = new BossX2SawState();
-				state.Serialization = (System.Collections.Hashtable) withSawState[i];
+				state.Serialization = (System.Collections.Hashtable) sawStates[i];
 				_bossX2SawState[i] = state;
 			}
 			

@@ -50,38 +50,38 @@ public class BossX2SawState : IHashtableSerializer
 	public Hashtable Serialization {
     get
     {
-      Hashtable husk = new Hashtable ();
-			husk ["TriggerPosition"] = new ArrayList (TriggerPosition);
-      husk ["TriggerRotation"] = TriggerRotation;
-      husk ["TargetPosition"] = new ArrayList (TargetPosition);
-			husk ["Speed"] = Speed;
-      husk ["B"] = B;
-      husk ["Rotation"] = (int)Rotation;
-			return husk;
+      Hashtable table = new Hashtable ();
+			table ["TriggerPosition"] = new ArrayList (TriggerPosition);
+      table ["TriggerRotation"] = TriggerRotation;
+      table ["TargetPosition"] = new ArrayList (TargetPosition);
+			table ["Speed"] = Speed;
+      table ["B"] = B;
+      table ["Rotation"] = (int)Rotation;
+			return table;
 		}
     set
     {
-      Hashtable husk = value;
+      Hashtable table = value;
 
       // The loaded array takes the length of the stored list, so a list shorter than three
       // elements makes ToString throw when it indexes [2].
-      ArrayList tp = (ArrayList)husk ["TriggerPosition"];
+      ArrayList tp = (ArrayList)table ["TriggerPosition"];
       TriggerPosition = new float[tp.Count];
       for (int i = 0; i < tp.Count; ++i) {
         TriggerPosition [i] = Convert.ToSingle (tp [i]);
       }
 
-      ArrayList cp = (ArrayList)husk ["TargetPosition"];
+      ArrayList cp = (ArrayList)table ["TargetPosition"];
       TargetPosition = new float[cp.Count];
       for (int i = 0; i < cp.Count; ++i) {
         TargetPosition [i] = Convert.ToSingle (cp [i]);
       }
 
-      TriggerRotation = Convert.ToSingle (husk ["TriggerRotation"]);
-      Speed = Convert.ToSingle (husk ["Speed"]);
-      B = Convert.ToSingle (husk ["B"]);
+      TriggerRotation = Convert.ToSingle (table ["TriggerRotation"]);
+      Speed = Convert.ToSingle (table ["Speed"]);
+      B = Convert.ToSingle (table ["B"]);
       // Any stored integer is cast to the enum without a range check.
-      Rotation = (BossX2Saw.Rotation)Convert.ToInt32 (husk ["Rotation"]);
+      Rotation = (BossX2Saw.Rotation)Convert.ToInt32 (table ["Rotation"]);
     }
   }
 }

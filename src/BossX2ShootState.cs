@@ -37,26 +37,26 @@ public class BossX2ShootState : IHashtableSerializer
 	public Hashtable Serialization {
     get
     {
-      Hashtable husk = new Hashtable ();
-			husk ["TriggerPosition"] = new ArrayList (TriggerPosition);
-      husk ["TriggerRotation"] = TriggerRotation;
-      husk ["TargetPosition"] = new ArrayList (TargetPosition);
-			husk ["Speed"] = Speed;
+      Hashtable table = new Hashtable ();
+			table ["TriggerPosition"] = new ArrayList (TriggerPosition);
+      table ["TriggerRotation"] = TriggerRotation;
+      table ["TargetPosition"] = new ArrayList (TargetPosition);
+			table ["Speed"] = Speed;
 
-			return husk;
+			return table;
 		}
     // Array lengths come from the stored lists; ToString expects at least three elements in each.
     set
     {
-      Hashtable husk = value;
+      Hashtable table = value;
 
-      ArrayList tp = (ArrayList)husk ["TriggerPosition"];
+      ArrayList tp = (ArrayList)table ["TriggerPosition"];
       TriggerPosition = new float[tp.Count];
       for (int i = 0; i < tp.Count; ++i) {
         TriggerPosition [i] = Convert.ToSingle (tp [i]);
       }
 
-      ArrayList cp = (ArrayList)husk ["TargetPosition"];
+      ArrayList cp = (ArrayList)table ["TargetPosition"];
       TargetPosition = new float[cp.Count];
       for (int i = 0; i < cp.Count; ++i) {
         TargetPosition [i] = Convert.ToSingle (cp [i]);
@@ -64,8 +64,8 @@ public class BossX2ShootState : IHashtableSerializer
 
       // Convert is used because the stored values may come back as double or another numeric type,
       // not float.
-      TriggerRotation = Convert.ToSingle (husk ["TriggerRotation"]);
-      Speed = Convert.ToSingle (husk ["Speed"]);
+      TriggerRotation = Convert.ToSingle (table ["TriggerRotation"]);
+      Speed = Convert.ToSingle (table ["Speed"]);
     }
   }
 }

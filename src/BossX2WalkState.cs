@@ -43,33 +43,33 @@ public class BossX2WalkState : IHashtableSerializer
 	public Hashtable Serialization {
     get
     {
-      Hashtable husk = new Hashtable ();
-			husk ["TriggerPosition"] = new ArrayList (TriggerPosition);
-      husk ["TriggerRotation"] = TriggerRotation;
-      husk ["EndPosition"] = new ArrayList (EndPosition);
-			husk ["Speed"] = Speed;
+      Hashtable table = new Hashtable ();
+			table ["TriggerPosition"] = new ArrayList (TriggerPosition);
+      table ["TriggerRotation"] = TriggerRotation;
+      table ["EndPosition"] = new ArrayList (EndPosition);
+			table ["Speed"] = Speed;
 
-			return husk;
+			return table;
 		}
     set
     {
-      Hashtable husk = value;
+      Hashtable table = value;
 
       // Array lengths follow the stored lists; fewer than three entries breaks ToString.
-      ArrayList tp = (ArrayList)husk ["TriggerPosition"];
+      ArrayList tp = (ArrayList)table ["TriggerPosition"];
       TriggerPosition = new float[tp.Count];
       for (int i = 0; i < tp.Count; ++i) {
         TriggerPosition [i] = Convert.ToSingle (tp [i]);
       }
 
-      ArrayList ep = (ArrayList)husk ["EndPosition"];
+      ArrayList ep = (ArrayList)table ["EndPosition"];
       EndPosition = new float[ep.Count];
       for (int i = 0; i < ep.Count; ++i) {
         EndPosition [i] = Convert.ToSingle (ep [i]);
       }
 
-      TriggerRotation = Convert.ToSingle (husk ["TriggerRotation"]);
-      Speed = Convert.ToSingle (husk ["Speed"]);
+      TriggerRotation = Convert.ToSingle (table ["TriggerRotation"]);
+      Speed = Convert.ToSingle (table ["Speed"]);
     }
   }
 }

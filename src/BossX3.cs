@@ -117,7 +117,7 @@ public class BossX3 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
       {
         // At least 6 horizontally, so the boss never drifts back or stops even if the player does.
         rigidbody.velocity = new Vector3 (Mathf.Max (6f, _queue.Dequeue ()), rigidbody.velocity.y, 0f);
-        _queue.Enqueue (_dir.rigidbody.velocity.x);
+        _queue.Enqueue (_dir.velocity.x);
 
         rigidbody.AddForce (_gravity);
       }
@@ -311,7 +311,7 @@ public class BossX3 : MonoBehaviour, IHashtableSerializer, IReusableObject<Reusa
     if (_sprite == null)
     {
       _sprite = GetComponent<PackedSprite>();
-      _sprite.SetAnimCompleteDelegate(new SpriteBase.AnimCompleteDelegate(AnimComplete));
+      _sprite.SetAnimCompleteDelegate(AnimComplete);
     }
 
 		if (_beamCharge == null) {

@@ -25,7 +25,7 @@ public class BossX3Missile : MonoBehaviour,IReusableObject<ReusableObjectType>
     if (_sprite == null)
     {
       _sprite = GetComponent<PackedSprite> ();
-      _sprite.SetAnimCompleteDelegate(new SpriteBase.AnimCompleteDelegate(AnimComplete));
+      _sprite.SetAnimCompleteDelegate(AnimComplete);
     }
 
     transform.position = position;
@@ -101,7 +101,7 @@ public class BossX3Missile : MonoBehaviour,IReusableObject<ReusableObjectType>
     if (collider.tag == "BossX3" || 
         collider.tag == "BossX3Beam" ||
         collider.tag == "Nut" ||
-        collider.tag.StartsWith("GoldenNut") == true) {
+        collider.tag.StartsWith("GoldenNut")) {
       return;
     }
 

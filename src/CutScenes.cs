@@ -41,26 +41,26 @@ public class CutScenes : MonoBehaviour
     private bool _firstUpdate = true;
     private bool _goOff;
 
-    IList<CutSceneDescriptor> _cutSceneDescriptor;
-    private IList<CutSceneDescriptor> CutSceneDescriptor
+    IList<CutSceneDescriptor> _cutSceneDescriptors;
+    private IList<CutSceneDescriptor> CutSceneDescriptors
     {
         get
         {
             // Built once on first use. Each entry maps a world and level to an index into
             // _cutScenesPrefabs, so the inspector array needs at least six prefabs.
-            if ( this._cutSceneDescriptor == null )
+            if ( this._cutSceneDescriptors == null )
             {
-                this._cutSceneDescriptor = new List<CutSceneDescriptor>();
-                this._cutSceneDescriptor.Add( new CutSceneDescriptor ( 1 , 1, 0 ));
-                this._cutSceneDescriptor.Add( new CutSceneDescriptor( 1, 6 , 1 ));
-                this._cutSceneDescriptor.Add( new CutSceneDescriptor ( 1 , 31 , 2 ));
+                this._cutSceneDescriptors = new List<CutSceneDescriptor>();
+                this._cutSceneDescriptors.Add( new CutSceneDescriptor ( 1 , 1, 0 ));
+                this._cutSceneDescriptors.Add( new CutSceneDescriptor( 1, 6 , 1 ));
+                this._cutSceneDescriptors.Add( new CutSceneDescriptor ( 1 , 31 , 2 ));
 
-                this._cutSceneDescriptor.Add( new CutSceneDescriptor ( 3 , 1 , 3 ));
-                this._cutSceneDescriptor.Add( new CutSceneDescriptor( 3 , 14 , 4 ));
-                this._cutSceneDescriptor.Add( new CutSceneDescriptor ( 3 , 31 , 5 ));
+                this._cutSceneDescriptors.Add( new CutSceneDescriptor ( 3 , 1 , 3 ));
+                this._cutSceneDescriptors.Add( new CutSceneDescriptor( 3 , 14 , 4 ));
+                this._cutSceneDescriptors.Add( new CutSceneDescriptor ( 3 , 31 , 5 ));
             }
 
-            return this._cutSceneDescriptor;
+            return this._cutSceneDescriptors;
         }
     }
 
@@ -75,7 +75,7 @@ public class CutScenes : MonoBehaviour
         string goTo = PlayerPrefs.GetString(PlayerPrefsKeys.GoTo.ToString(), "menu");
         LevelManager lm = GameManager.LevelManager;
 
-        foreach(CutSceneDescriptor csd in this.CutSceneDescriptor)
+        foreach(CutSceneDescriptor csd in this.CutSceneDescriptors)
         {
             // A match shows its cutscene when heading anywhere but the menu; level 31 shows it
             // even when heading to the menu. Only the first match is added.

@@ -56,7 +56,7 @@ public class MusicBoss : MonoBehaviour
 				}
 				// Start the loop within 15000 samples of the intro's end, or once playback wraps
 				// back to 0 after having advanced.
-				if ((_intro.timeSamples > _intro.clip.samples - 15000) || (_canChangeIntro && _intro.timeSamples == 0))
+				if ((_intro.timeSamples > _intro.clip.samples - Constants.ClipSamples) || (_canChangeIntro && _intro.timeSamples == 0))
 				{
 					_myState = State.Music;
 					_music.Play();

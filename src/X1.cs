@@ -128,28 +128,28 @@ public class X1 : MonoBehaviour, IHashtableSerializer, IReusableObject<ReusableO
           _dontChangeDirectionNextUpdate = false;
         }
 
-        float xVelocity = velocity[velocityIndex];
+        float walkVelocity = velocity[velocityIndex];
 
         // Keeps at least 6 units per second along the walking side. Any extra speed bleeds off at
         // 0.005 per 0.002 seconds of step time.
         if ( Direction.x > 0 ) {
-          if ( xVelocity > 6 ) {
-            xVelocity -= 0.005f * Time.fixedDeltaTime / 0.002f;
-          } else if ( xVelocity < 6 ) {
-            xVelocity = 6;
+          if ( walkVelocity > 6 ) {
+            walkVelocity -= 0.005f * Time.fixedDeltaTime / 0.002f;
+          } else if ( walkVelocity < 6 ) {
+            walkVelocity = 6;
           }
         } else {
-          if ( xVelocity < -6 ) {
-            xVelocity += 0.005f * Time.fixedDeltaTime / 0.002f;
-          } else if ( xVelocity > -6 ) {
-            xVelocity = -6;
+          if ( walkVelocity < -6 ) {
+            walkVelocity += 0.005f * Time.fixedDeltaTime / 0.002f;
+          } else if ( walkVelocity > -6 ) {
+            walkVelocity = -6;
           }
         }
 
         if ( DirectionType == DirectionType.Left || DirectionType == DirectionType.Right ) {
-          rigidbody.velocity = new Vector3( xVelocity, velocity.y, 0 );
+          rigidbody.velocity = new Vector3( walkVelocity, velocity.y, 0 );
         } else {
-          rigidbody.velocity = new Vector3( velocity.x, xVelocity, 0 );
+          rigidbody.velocity = new Vector3( velocity.x, walkVelocity, 0 );
         }
       }
 
